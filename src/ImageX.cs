@@ -138,6 +138,205 @@ namespace Drarivan.ImagXpressSdk
 
     }
     #endregion
+    #region ImageX
+    /// <summary>
+    /// An image held by the worker. It belongs to the workspace that made it, which disposes it
+    /// with itself.
+    /// </summary>
+    public class ImageX : IDisposable
+    {
+        private static int _lastImageId;
+
+        internal IntPtr _imagePointer = IntPtr.Zero;
+        private ImagXpress _workspace;
+        private ImageXData _imageXData;
+        private int _imageId;
+        private bool _disposed;
+
+        /// <summary>
+        /// Kept in a field so the garbage collector cannot reclaim it while the worker calls it
+        /// during a load.
+        /// </summary>
+        internal WorkerImports.ImageEventProc _eventProc;
+
+        internal ImageX(ImagXpress workspace)
+        {
+            _workspace = workspace;
+            _imageId = System.Threading.Interlocked.Increment(ref _lastImageId);
+            _eventProc = new WorkerImports.ImageEventProc(OnWorkerEvent);
+            _workspace.Add(this);
+        }
+
+        /// <summary>
+        /// Loads a BMP, PNG, JPEG, GIF or TIFF file.
+        /// </summary>
+        public static ImageX FromFile(ImagXpress workspace, string fileName)
+        {
+            ImageX image = new ImageX(workspace);
+            image.Loaded(WorkerImports.IX_LoadFile(workspace.Worker, fileName, image._eventProc, out image._imagePointer));
+            return image;
+        }
+
+        /// <summary>
+        /// Makes an image from a copy of the bitmap's pixels.
+        /// </summary>
+        public static ImageX FromBitmap(ImagXpress workspace, Bitmap bitmap)
+        {
+            PixelFormat format = bitmap.PixelFormat;
+            int bitsPerPixel = format == PixelFormat.Format1bppIndexed ? 1
+                : format == PixelFormat.Format4bppIndexed ? 4
+                : format == PixelFormat.Format8bppIndexed ? 8
+                : System.Drawing.Image.IsAlphaPixelFormat(format) ? 32 : 24;
+            if (bitsPerPixel > 8)
+            {
+                format = bitsPerPixel == 32 ? PixelFormat.Format32bppArgb : PixelFormat.Format24bppRgb;
+            }
+            int[] palette = null;
+            if (bitsPerPixel <= 8)
+            {
+                Color[] entries = bitmap.Palette.Entries;
+                palette = new int[entries.Length];
+                for (int i = 0; i < entries.Length; i++)
+                {
+                    palette[i] = entries[i].ToArgb();
+                }
+            }
+
+            ImageX image = new ImageX(workspace);
+            BitmapData bd = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadOnly, format);
+            Result result;
+            try
+            {
+                result = WorkerImports.IX_CreateImage(workspace.Worker, bd.Width, bd.Height, bitsPerPixel, bd.Stride,
+                    bd.Scan0, palette, out image._imagePointer);
+            }
+            finally
+            {
+                bitmap.UnlockBits(bd);
+            }
+            image.Loaded(result);
+            return image;
+        }
+
+        /// <summary>
+        /// A new Bitmap at the image's depth: 1, 4 and 8 bits indexed with its palette (a
+        /// high-gray image as 8-bit gray), 24 bits RGB, and 32 bits ARGB for an image with an
+        /// alpha channel.
+        /// </summary>
+        public Bitmap ToBitmap()
+        {
+            ImageXDataStructure data = new ImageXDataStructure();
+            Result result = WorkerImports.IX_GetImageDescription(_imagePointer, ref data);
+            if (result != Result.Ok)
+            {
+                ErrorHandler.HandleError(this, result);
+            }
+            PixelFormat format = data.bitsPerPixel == 1 ? PixelFormat.Format1bppIndexed
+                : data.bitsPerPixel == 4 ? PixelFormat.Format4bppIndexed
+                : data.bitsPerPixel <= 16 ? PixelFormat.Format8bppIndexed
+                : data.bitsPerPixel == 24 ? PixelFormat.Format24bppRgb
+                : PixelFormat.Format32bppArgb;
+
+            Bitmap bitmap = new Bitmap(data.width, data.height, format);
+            if (data.bitsPerPixel <= 16)
+            {
+                int count;
+                int[] colors = new int[256];
+                WorkerImports.IX_GetPalette(_imagePointer, colors, out count);
+                ColorPalette palette = bitmap.Palette;
+                for (int i = 0; i < count && i < palette.Entries.Length; i++)
+                {
+                    palette.Entries[i] = Color.FromArgb(colors[i]);
+                }
+                bitmap.Palette = palette;
+            }
+            BitmapData bd = bitmap.LockBits(new Rectangle(0, 0, data.width, data.height), ImageLockMode.WriteOnly, format);
+            try
+            {
+                result = WorkerImports.IX_GetImageBits(_imagePointer, bd.Stride, bd.Scan0);
+            }
+            finally
+            {
+                bitmap.UnlockBits(bd);
+            }
+            if (result != Result.Ok)
+            {
+                bitmap.Dispose();
+                ErrorHandler.HandleError(this, result);
+            }
+            GC.KeepAlive(this);
+            return bitmap;
+        }
+
+        /// <summary>
+        /// The description of the image.
+        /// </summary>
+        public ImageXData ImageXData
+        {
+            get
+            {
+                if (_imageXData == null)
+                {
+                    _imageXData = new ImageXData(_imageId, _imagePointer);
+                }
+                return _imageXData;
+            }
+        }
+
+        /// <summary>
+        /// A failed load or creation disposes the new image and throws.
+        /// </summary>
+        private void Loaded(Result result)
+        {
+            if (result != Result.Ok)
+            {
+                Dispose();
+                ErrorHandler.HandleError(this, result);
+            }
+            GC.KeepAlive(this);
+        }
+
+        /// <summary>
+        /// Forwards the worker's events of a load to the workspace.
+        /// </summary>
+        private void OnWorkerEvent(ref EventData eventData)
+        {
+            switch (eventData.Id)
+            {
+                case IxEventId.ProgressEvent:
+                    _workspace.FireProgressEvent(this, eventData.progress);
+                    break;
+                case IxEventId.ImageStatusEvent:
+                    _workspace.FireImageStatusEvent(this, eventData.imageStatus);
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Frees the worker's image, releases the description and leaves the workspace's list.
+        /// </summary>
+        public void Dispose()
+        {
+            if (!_disposed)
+            {
+                _disposed = true;
+                // The description reads the image as it detaches, so it goes first.
+                if (_imageXData != null)
+                {
+                    _imageXData.Dispose();
+                }
+                if (_imagePointer != IntPtr.Zero)
+                {
+                    WorkerImports.IX_FreeImage(_imagePointer);
+                    _imagePointer = IntPtr.Zero;
+                }
+                _workspace.Remove(this);
+            }
+            GC.SuppressFinalize(this);
+        }
+    }
+    #endregion
+
 	/// <summary>
 	/// contains IC_ImageDescription structure. Describes the raw image data in memory.
 	/// </summary>
