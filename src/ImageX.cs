@@ -168,11 +168,25 @@ namespace Drarivan.ImagXpressSdk
         }
 
         /// <summary>
-        /// Loads a BMP, PNG, JPEG, GIF or TIFF file.
+        /// Loads a BMP, PNG, JPEG, GIF or TIFF file, or a DXF drawing: its page as the image, its
+        /// format, layouts and layers in ImageXData.
         /// </summary>
         public static ImageX FromFile(ImagXpress workspace, string fileName)
         {
             ImageX image = new ImageX(workspace);
+            if (String.Equals(System.IO.Path.GetExtension(fileName), ".dxf", StringComparison.OrdinalIgnoreCase))
+            {
+                IntPtr cadHandle;
+                image.Loaded(WorkerImports.IX_LoadCadFile(workspace.Worker, fileName, image._eventProc, out image._imagePointer, out cadHandle));
+                // The description is read first: UpdateFromQuery tests its cached format.
+                ImageXData data = image.ImageXData;
+                data._handle = new SafeCadHandle(cadHandle);
+                if (data.Format == ImageXFormat.Cad)
+                {
+                    data.UpdateFromQuery();
+                }
+                return image;
+            }
             image.Loaded(WorkerImports.IX_LoadFile(workspace.Worker, fileName, image._eventProc, out image._imagePointer));
             return image;
         }
