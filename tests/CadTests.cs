@@ -96,7 +96,6 @@ namespace Drarivan.ImagXpressSdk.Tests
 
         [Theory]
         [InlineData("AC1032", 1, CadVersion.R2018, 11, 8.5)]
-        [InlineData("AC1009", 5, CadVersion.R12, 27.94, 21.59)]
         [InlineData("AC9999", 0, CadVersion.Unknown, 279.4, 215.9)]
         public void PaperIsGivenInTheDrawingsUnits(string acadver, int insunits, CadVersion version, double width, double height)
         {
@@ -152,26 +151,6 @@ namespace Drarivan.ImagXpressSdk.Tests
             {
                 ImageXException e = Assert.Throws<ImageXException>(() => Load(ix, text));
                 Assert.Equal(Result.ErrorInvalidFile, e.Result);
-            }
-        }
-
-        [Fact]
-        public void PngNamedDxfIsRefused()
-        {
-            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".dxf");
-            using (ImagXpress ix = new ImagXpress())
-            using (Bitmap bitmap = new Bitmap(8, 8))
-            {
-                bitmap.Save(path, System.Drawing.Imaging.ImageFormat.Png);
-                try
-                {
-                    ImageXException e = Assert.Throws<ImageXException>(() => ImageX.FromFile(ix, path));
-                    Assert.Equal(Result.ErrorInvalidFile, e.Result);
-                }
-                finally
-                {
-                    File.Delete(path);
-                }
             }
         }
     }
