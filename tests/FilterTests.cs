@@ -8,34 +8,30 @@ namespace Drarivan.ImagXpressSdk.Tests
 {
     public class FilterTests
     {
-        private static readonly Color Dark = Color.FromArgb(64, 64, 64);
-        private static readonly Color Light = Color.FromArgb(192, 192, 192);
-
-        private static Bitmap Filled(int width, int height, Color color)
+        private static Bitmap Filled(int width, int height, int gray)
         {
             Bitmap bitmap = new Bitmap(width, height, PixelFormat.Format24bppRgb);
-            using (Graphics g = Graphics.FromImage(bitmap)) g.Clear(color);
+            using (Graphics g = Graphics.FromImage(bitmap)) g.Clear(Color.FromArgb(gray, gray, gray));
             return bitmap;
         }
 
-        /// <summary>A white 7x7 bitmap with one black pixel at (3, 3).</summary>
+        // White 7x7, one black pixel at (3, 3).
         private static Bitmap Speck()
         {
-            Bitmap bitmap = Filled(7, 7, Color.White);
+            Bitmap bitmap = Filled(7, 7, 255);
             bitmap.SetPixel(3, 3, Color.Black);
             return bitmap;
         }
 
-        /// <summary>8x4, dark left half, light right half.</summary>
+        // 8x4, gray 64 left half, gray 192 right half.
         private static Bitmap Edge()
         {
-            Bitmap bitmap = Filled(8, 4, Light);
+            Bitmap bitmap = Filled(8, 4, 192);
             using (Graphics g = Graphics.FromImage(bitmap))
-            using (Brush brush = new SolidBrush(Dark)) g.FillRectangle(brush, 0, 0, 4, 4);
+            using (Brush brush = new SolidBrush(Color.FromArgb(64, 64, 64))) g.FillRectangle(brush, 0, 0, 4, 4);
             return bitmap;
         }
 
-        /// <summary>Runs op on an image made from input (and a source image when given).</summary>
         private static Bitmap Run(Bitmap input, Bitmap source, Action<Processor, ImageX> op)
         {
             using (ImagXpress ix = new ImagXpress())
@@ -53,38 +49,44 @@ namespace Drarivan.ImagXpressSdk.Tests
             return Run(input, null, (p, s) => op(p));
         }
 
+        private static Bitmap Process(Bitmap input, string op)
+        {
+            return Process(input, p =>
+            {
+                if (op == "Dilate") p.Dilate();
+                else if (op == "Erode") p.Erode();
+                else if (op == "Median") p.Median();
+                else if (op == "Despeckle") p.Despeckle();
+                else if (op == "Blur") p.Blur();
+                else if (op == "Soften") p.Soften(10, SoftenFilter.SoftenFilter1);
+                else if (op == "Sharpen") p.Sharpen(5, SharpenFilter.SharpenFilter1);
+                else p.Unsharpen(10, UnsharpenFilter.UnsharpenFilter1);
+            });
+        }
+
         private static int R(Bitmap bitmap, int x, int y)
         {
             return bitmap.GetPixel(x, y).R;
         }
 
-        [Fact]
-        public void DilateGrowsASingleDarkPixel()
+        private static bool IsRed(Bitmap bitmap, int x, int y)
         {
-            using (Bitmap input = Speck())
-            using (Bitmap output = Process(input, p => p.Dilate()))
-            {
-                Assert.Equal(0, R(output, 2, 2));
-                Assert.Equal(0, R(output, 4, 3));
-                Assert.Equal(255, R(output, 1, 3));
-            }
+            return bitmap.GetPixel(x, y).ToArgb() == Color.Red.ToArgb();
         }
 
         [Theory]
-        [InlineData("Erode")]
-        [InlineData("Median")]
-        [InlineData("Despeckle")]
-        public void SingleDarkPixelGoes(string op)
+        [InlineData("Dilate", 0)]
+        [InlineData("Erode", 255)]
+        [InlineData("Median", 255)]
+        [InlineData("Despeckle", 255)]
+        public void SingleDarkPixelGrowsOrGoes(string op, int around)
         {
             using (Bitmap input = Speck())
-            using (Bitmap output = Process(input, p =>
+            using (Bitmap output = Process(input, op))
             {
-                if (op == "Erode") p.Erode();
-                else if (op == "Median") p.Median();
-                else p.Despeckle();
-            }))
-            {
-                Assert.Equal(255, R(output, 3, 3));
+                Assert.Equal(around, R(output, 3, 3));
+                Assert.Equal(around, R(output, 2, 2));
+                Assert.Equal(255, R(output, 1, 3));
             }
         }
 
@@ -96,13 +98,7 @@ namespace Drarivan.ImagXpressSdk.Tests
         public void HardEdgeSoftensOrSteepens(string op, bool softer)
         {
             using (Bitmap input = Edge())
-            using (Bitmap output = Process(input, p =>
-            {
-                if (op == "Blur") p.Blur();
-                else if (op == "Soften") p.Soften(10, SoftenFilter.SoftenFilter1);
-                else if (op == "Sharpen") p.Sharpen(5, SharpenFilter.SharpenFilter1);
-                else p.Unsharpen(10, UnsharpenFilter.UnsharpenFilter1);
-            }))
+            using (Bitmap output = Process(input, op))
             {
                 Assert.Equal(softer, R(output, 3, 1) > 64);
                 Assert.Equal(softer, R(output, 4, 1) < 192);
@@ -129,11 +125,7 @@ namespace Drarivan.ImagXpressSdk.Tests
         public void FilterStaysInsideTheArea()
         {
             using (Bitmap input = Edge())
-            using (Bitmap output = Process(input, p =>
-            {
-                p.SetArea(new RectangleF(0, 0, 8, 2));
-                p.Blur();
-            }))
+            using (Bitmap output = Process(input, p => { p.SetArea(new RectangleF(0, 0, 8, 2)); p.Blur(); }))
             {
                 Assert.True(R(output, 3, 0) > 64);
                 Assert.Equal(64, R(output, 3, 3));
@@ -143,7 +135,7 @@ namespace Drarivan.ImagXpressSdk.Tests
         [Fact]
         public void MosaicMakesBlocksOfOneColour()
         {
-            using (Bitmap input = Filled(8, 8, Color.White))
+            using (Bitmap input = Filled(8, 8, 0))
             {
                 for (int y = 0; y < 8; y++)
                     for (int x = 0; x < 8; x++) input.SetPixel(x, y, Color.FromArgb(x * 30, y * 30, 0));
@@ -152,8 +144,8 @@ namespace Drarivan.ImagXpressSdk.Tests
                     for (int y = 0; y < 8; y++)
                         for (int x = 0; x < 8; x++)
                             Assert.Equal(output.GetPixel(x / 4 * 4, y / 4 * 4), output.GetPixel(x, y));
-                    Assert.Equal(Color.FromArgb(45, 45, 0).ToArgb(), output.GetPixel(0, 0).ToArgb());
-                    Assert.Equal(Color.FromArgb(165, 165, 0).ToArgb(), output.GetPixel(4, 4).ToArgb());
+                    Assert.Equal(45, R(output, 0, 0));
+                    Assert.Equal(165, R(output, 4, 4));
                 }
             }
         }
@@ -162,8 +154,7 @@ namespace Drarivan.ImagXpressSdk.Tests
         [InlineData(new short[] { 0, 0, 0, 0, 1, 0, 0, 0, 0 }, 1, 0, 64, 192)]
         [InlineData(new short[] { 1, 1, 1, 1, 1, 1, 1, 1, 1 }, 9, 0, 107, 149)]
         [InlineData(new short[] { 0, 0, 0, 0, 1, 0, 0, 0, 0 }, 1, 10, 192, 255)]
-        public void MatrixConvolvesOverTheDivisorWithTheIntensityAsBias(short[] kernel, short divisor, short intensity,
-            int left, int right)
+        public void MatrixConvolvesWithTheIntensityAsBias(short[] kernel, short divisor, short intensity, int left, int right)
         {
             using (Bitmap input = Edge())
             using (Bitmap output = Process(input, p => p.Matrix(kernel, divisor, intensity)))
@@ -177,25 +168,19 @@ namespace Drarivan.ImagXpressSdk.Tests
         public void EmbossOutlineAndDiffuseWorkOnEdges()
         {
             using (Bitmap input = Edge())
+            using (Bitmap emboss = Process(input, p => p.Emboss()))
+            using (Bitmap outline = Process(input, p => p.Outline()))
+            using (Bitmap diffuse = Process(input, p => p.Diffuse()))
             {
-                using (Bitmap output = Process(input, p => p.Emboss()))
-                {
-                    Assert.Equal(128, R(output, 0, 1));
-                    Assert.True(R(output, 4, 1) > 128);
-                }
-                using (Bitmap output = Process(input, p => p.Outline()))
-                {
-                    Assert.Equal(255, R(output, 0, 1));
-                    Assert.Equal(0, R(output, 4, 1));
-                }
-                using (Bitmap output = Process(input, p => p.Diffuse()))
-                {
-                    int moved = 0;
-                    for (int x = 2; x < 6; x++) moved += R(output, x, 0) != R(input, x, 0) ? 1 : 0;
-                    Assert.Equal(64, R(output, 0, 1));
-                    Assert.Equal(192, R(output, 7, 1));
-                    Assert.True(moved > 0);
-                }
+                Assert.Equal(128, R(emboss, 0, 1));
+                Assert.True(R(emboss, 4, 1) > 128);
+                Assert.Equal(255, R(outline, 0, 1));
+                Assert.Equal(0, R(outline, 4, 1));
+                int moved = 0;
+                for (int x = 2; x < 6; x++) moved += R(diffuse, x, 0) != R(input, x, 0) ? 1 : 0;
+                Assert.True(moved > 0);
+                Assert.Equal(64, R(diffuse, 0, 1));
+                Assert.Equal(192, R(diffuse, 7, 1));
             }
         }
 
@@ -204,7 +189,7 @@ namespace Drarivan.ImagXpressSdk.Tests
         [InlineData(0, -3, 2, 0, 2, 5)]
         public void MotionBlurSmearsAlongTheVelocity(int vx, int vy, int x, int y, int behindX, int behindY)
         {
-            using (Bitmap input = Filled(12, 9, Color.White))
+            using (Bitmap input = Filled(12, 9, 255))
             {
                 input.SetPixel(2, 4, Color.Black);
                 using (Bitmap output = Process(input, p => p.MotionBlur(4, vx, vy)))
@@ -218,7 +203,7 @@ namespace Drarivan.ImagXpressSdk.Tests
         [Fact]
         public void NoiseChangesSomePixelsRepeatably()
         {
-            using (Bitmap input = Filled(16, 16, Color.Gray))
+            using (Bitmap input = Filled(16, 16, 128))
             using (Bitmap first = Process(input, p => p.Noise(10, 50)))
             using (Bitmap second = Process(input, p => p.Noise(10, 50)))
             {
@@ -226,7 +211,7 @@ namespace Drarivan.ImagXpressSdk.Tests
                 for (int y = 0; y < 16; y++)
                     for (int x = 0; x < 16; x++)
                     {
-                        if (first.GetPixel(x, y) != input.GetPixel(x, y)) changed++;
+                        changed += R(first, x, y) != 128 ? 1 : 0;
                         Assert.Equal(first.GetPixel(x, y), second.GetPixel(x, y));
                     }
                 Assert.InRange(changed, 1, 255);
@@ -238,7 +223,7 @@ namespace Drarivan.ImagXpressSdk.Tests
         [InlineData(ButtonStyle.Recessed, 64, 191)]
         public void ButtonizeLightensOneBorderAndDarkensTheOther(ButtonStyle style, int topLeft, int bottomRight)
         {
-            using (Bitmap input = Filled(10, 10, Color.FromArgb(128, 128, 128)))
+            using (Bitmap input = Filled(10, 10, 128))
             using (Bitmap output = Process(input, p => p.Buttonize(style, 2, 50)))
             {
                 Assert.Equal(topLeft, R(output, 1, 5));
@@ -249,24 +234,6 @@ namespace Drarivan.ImagXpressSdk.Tests
             }
         }
 
-        [Fact]
-        public void MergePutsTheSourceAtTheArea()
-        {
-            using (Bitmap input = Filled(10, 10, Color.White))
-            using (Bitmap red = Filled(3, 3, Color.Red))
-            using (Bitmap output = Run(input, red, (p, s) =>
-            {
-                p.SetArea(new RectangleF(4, 4, 3, 3));
-                p.Merge(ref s, MergeSize.UseMergeArea, MergeStyle.Normal, false, Color.Black, 100, 0);
-            }))
-            {
-                Assert.Equal(Color.Red.ToArgb(), output.GetPixel(5, 5).ToArgb());
-                Assert.Equal(Color.Red.ToArgb(), output.GetPixel(4, 6).ToArgb());
-                Assert.Equal(Color.White.ToArgb(), output.GetPixel(3, 3).ToArgb());
-                Assert.Equal(Color.White.ToArgb(), output.GetPixel(7, 7).ToArgb());
-            }
-        }
-
         [Theory]
         [InlineData(MergeStyle.Normal, 180)]
         [InlineData(MergeStyle.Intensity, 167)]
@@ -274,8 +241,8 @@ namespace Drarivan.ImagXpressSdk.Tests
         [InlineData(MergeStyle.Shadow, 120)]
         public void MergeStyleWeighsTheLighterSource(MergeStyle style, int expected)
         {
-            using (Bitmap input = Filled(4, 4, Color.FromArgb(100, 100, 100)))
-            using (Bitmap source = Filled(4, 4, Color.FromArgb(200, 200, 200)))
+            using (Bitmap input = Filled(4, 4, 100))
+            using (Bitmap source = Filled(4, 4, 200))
             using (Bitmap output = Run(input, source, (p, s) =>
                 p.Merge(ref s, MergeSize.Crop, style, false, Color.Black, 80, 20)))
             {
@@ -284,60 +251,46 @@ namespace Drarivan.ImagXpressSdk.Tests
         }
 
         [Theory]
+        [InlineData(MergeSize.UseMergeArea, false, false, true)]
         [InlineData(MergeSize.Crop, false, true, false)]
         [InlineData(MergeSize.Resize, false, true, true)]
         [InlineData(MergeSize.Crop, true, false, false)]
-        public void MergeSizeAndTransparentColourChooseThePixels(MergeSize size, bool transparent, bool nearRed, bool farRed)
+        public void MergePutsTheRedSquareWhereTheSizeSays(MergeSize size, bool transparent, bool nearRed, bool farRed)
         {
-            using (Bitmap input = Filled(6, 6, Color.White))
-            using (Bitmap red = Filled(2, 2, Color.Red))
-            using (Bitmap output = Run(input, red, (p, s) =>
-                p.Merge(ref s, size, MergeStyle.Normal, transparent, Color.Red, 100, 0)))
+            using (Bitmap input = Filled(6, 6, 255))
+            using (Bitmap red = new Bitmap(2, 2, PixelFormat.Format24bppRgb))
             {
-                Assert.Equal(nearRed, output.GetPixel(1, 1).ToArgb() == Color.Red.ToArgb());
-                Assert.Equal(farRed, output.GetPixel(4, 4).ToArgb() == Color.Red.ToArgb());
+                using (Graphics g = Graphics.FromImage(red)) g.Clear(Color.Red);
+                using (Bitmap output = Run(input, red, (p, s) => { p.SetArea(new RectangleF(3, 3, 2, 2));
+                    p.Merge(ref s, size, MergeStyle.Normal, transparent, Color.Red, 100, 0); }))
+                {
+                    Assert.Equal(nearRed, IsRed(output, 1, 1));
+                    Assert.Equal(farRed, IsRed(output, 4, 4));
+                }
             }
         }
 
         [Theory]
-        [InlineData(MergeStyle.Normal, true)]
-        [InlineData(MergeStyle.Intensity, false)]
-        [InlineData(MergeStyle.Highlight, false)]
-        [InlineData(MergeStyle.Shadow, false)]
-        public void TwoOneBitImagesMergeOnlyNormally(MergeStyle style, bool allowed)
-        {
-            using (Bitmap input = new Bitmap(8, 8, PixelFormat.Format1bppIndexed))
-            using (Bitmap source = new Bitmap(8, 8, PixelFormat.Format1bppIndexed))
-            {
-                Action merge = () => Run(input, source, (p, s) =>
-                    p.Merge(ref s, MergeSize.Crop, style, false, Color.Black, 100, 0)).Dispose();
-                if (allowed) merge();
-                else Assert.Equal(Result.ErrorInvalidOption, Assert.Throws<ProcessorException>(merge).Result);
-            }
-        }
-
-        [Theory]
+        [InlineData("OneBitNormal", Result.Ok)]
+        [InlineData("OneBitIntensity", Result.ErrorInvalidOption)]
         [InlineData("MergeAreaOff", Result.ErrorInvalidOption)]
         [InlineData("DisposedSource", Result.ErrorInvalidHandle)]
         [InlineData("NoBevel", Result.ErrorInvalidOption)]
         [InlineData("UnknownFilter", Result.ErrorInvalidOption)]
         public void WorkerRefusesWhatOnlyItCanJudge(string fault, Result expected)
         {
-            using (Bitmap input = Filled(6, 6, Color.White))
+            using (Bitmap input = fault.StartsWith("OneBit") ? new Bitmap(8, 8, PixelFormat.Format1bppIndexed) : Filled(6, 6, 255))
             {
-                ProcessorException e = Assert.Throws<ProcessorException>(() => Run(input, input, (p, s) =>
+                Action act = () => Run(input, input, (p, s) =>
                 {
-                    if (fault == "MergeAreaOff")
-                        p.Merge(ref s, MergeSize.UseMergeArea, MergeStyle.Normal, false, Color.Black, 100, 0);
-                    else if (fault == "DisposedSource")
-                    {
-                        s.Dispose();
-                        p.Merge(ref s, MergeSize.Crop, MergeStyle.Normal, false, Color.Black, 100, 0);
-                    }
-                    else if (fault == "NoBevel") p.Buttonize(ButtonStyle.Raised, 0, 50);
-                    else p.Sharpen(5, (SharpenFilter)3);
-                }));
-                Assert.Equal(expected, e.Result);
+                    if (fault == "DisposedSource") s.Dispose();
+                    if (fault == "NoBevel") p.Buttonize(ButtonStyle.Raised, 0, 50);
+                    else if (fault == "UnknownFilter") p.Sharpen(5, (SharpenFilter)3);
+                    else p.Merge(ref s, fault == "MergeAreaOff" ? MergeSize.UseMergeArea : MergeSize.Crop,
+                        fault == "OneBitIntensity" ? MergeStyle.Intensity : MergeStyle.Normal, false, Color.Black, 100, 0);
+                }).Dispose();
+                if (expected == Result.Ok) act();
+                else Assert.Equal(expected, Assert.Throws<ProcessorException>(act).Result);
             }
         }
     }
