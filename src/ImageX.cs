@@ -178,6 +178,31 @@ namespace Drarivan.ImagXpressSdk
         }
 
         /// <summary>
+        /// Loads a file of raw pixels laid out as the options describe them. The options are
+        /// checked before the file is read.
+        /// </summary>
+        public static ImageX FromFile(ImagXpress workspace, string fileName, LoadOptionsRaw options)
+        {
+            options.Validate();
+            LoadOptionsRawData data = options.Data;
+            ImageX image = new ImageX(workspace);
+            image.Loaded(WorkerImports.IX_LoadRaw(workspace.Worker, fileName, ref data, image._eventProc, out image._imagePointer));
+            return image;
+        }
+
+        /// <summary>
+        /// Loads the page of a TIFF file whose image file directory starts at the options'
+        /// IFDOffset (0: the first page), turned by its orientation tag when the options say so.
+        /// </summary>
+        public static ImageX FromFile(ImagXpress workspace, string fileName, LoadOptionsTiff options)
+        {
+            LoadOptionsTiffData data = options.Data;
+            ImageX image = new ImageX(workspace);
+            image.Loaded(WorkerImports.IX_LoadTiff(workspace.Worker, fileName, ref data, image._eventProc, out image._imagePointer));
+            return image;
+        }
+
+        /// <summary>
         /// Makes an image from a copy of the bitmap's pixels.
         /// </summary>
         public static ImageX FromBitmap(ImagXpress workspace, Bitmap bitmap)

@@ -441,9 +441,45 @@ namespace Drarivan.ImagXpressSdk
         }
 
         /// <summary>
-        /// Loads a BMP, PNG, JPEG, GIF or TIFF file (its first page) through System.Drawing.
+        /// Loads a BMP, PNG, JPEG, GIF or TIFF file through System.Drawing; a TIFF loads its
+        /// first page, turned by its orientation tag, with that directory's tags.
         /// </summary>
         internal static Result IX_LoadFile(IntPtr worker, string fileName, ImageEventProc callback, out IntPtr image)
+        {
+            bool bigEndian;
+            return Load(worker, fileName, callback, out image, (byte[] bytes, out StubImage img) =>
+                TiffDirectories(bytes, out bigEndian) != null ? ReadTiff(bytes, 0, true, out img) : ReadBitmap(bytes, 0, out img));
+        }
+
+        /// <summary>
+        /// Loads the TIFF page whose image file directory starts at the options' IFD offset (0:
+        /// the first page); an offset that no directory has is an error.
+        /// </summary>
+        internal static Result IX_LoadTiff(IntPtr worker, string fileName, ref LoadOptionsTiffData options,
+            ImageEventProc callback, out IntPtr image)
+        {
+            LoadOptionsTiffData o = options;
+            return Load(worker, fileName, callback, out image, (byte[] bytes, out StubImage img) =>
+                ReadTiff(bytes, o.ifdOffset, o.honorOrientationTag, out img));
+        }
+
+        /// <summary>
+        /// Loads a file of raw pixels laid out as the options say (see ReadRaw).
+        /// </summary>
+        internal static Result IX_LoadRaw(IntPtr worker, string fileName, ref LoadOptionsRawData options,
+            ImageEventProc callback, out IntPtr image)
+        {
+            LoadOptionsRawData o = options;
+            return Load(worker, fileName, callback, out image, (byte[] bytes, out StubImage img) => ReadRaw(bytes, o, out img));
+        }
+
+        private delegate Result FileReader(byte[] bytes, out StubImage img);
+
+        /// <summary>
+        /// Reads a file's bytes and makes an image of them with read; ends the load (EndLoad).
+        /// </summary>
+        private static Result Load(IntPtr worker, string fileName, ImageEventProc callback, out IntPtr image,
+            FileReader read, [CallerMemberName] string call = "")
         {
             image = IntPtr.Zero;
             StubWorkspace ws = FindWorkspace(worker);
@@ -452,37 +488,39 @@ namespace Drarivan.ImagXpressSdk
                 return Result.ErrorInvalidHandle;
             }
             StubImage img = null;
-            Result result = ReadBitmapFile(fileName, out img);
-            return EndLoad(ws, callback, img, result, out image);
+            Result result = File.Exists(fileName) ? read(File.ReadAllBytes(fileName), out img) : Result.ErrorFileNotFound;
+            return EndLoad(ws, callback, img, result, out image, call);
         }
 
-        private static Result ReadBitmapFile(string fileName, out StubImage img)
+        /// <summary>
+        /// Decodes a file's bytes through System.Drawing; page is the frame of a multi-page file.
+        /// </summary>
+        private static Result ReadBitmap(byte[] bytes, int page, out StubImage img)
         {
             img = null;
-            if (!File.Exists(fileName))
-            {
-                return Result.ErrorFileNotFound;
-            }
-            Bitmap bitmap;
             try
             {
-                bitmap = new Bitmap(new MemoryStream(File.ReadAllBytes(fileName)));
+                using (Bitmap bitmap = new Bitmap(new MemoryStream(bytes)))
+                {
+                    if (page > 0)
+                    {
+                        bitmap.SelectActiveFrame(FrameDimension.Page, page);
+                    }
+                    img = FromBitmap(bitmap);
+                    Guid format = bitmap.RawFormat.Guid;
+                    img.Format = format == ImageFormat.Png.Guid ? ImageXFormat.Png
+                        : format == ImageFormat.Jpeg.Guid ? ImageXFormat.Jpeg
+                        : format == ImageFormat.Gif.Guid ? ImageXFormat.Gif
+                        : format == ImageFormat.Tiff.Guid ? ImageXFormat.Tiff
+                        : format == ImageFormat.Bmp.Guid ? ImageXFormat.Bmp
+                        : ImageXFormat.Unknown;
+                    img.Resolution = new SizeF(bitmap.HorizontalResolution, bitmap.VerticalResolution);
+                }
             }
-            catch (ArgumentException)
+            catch (Exception e) when (e is ArgumentException || e is ExternalException)
             {
+                img = null;
                 return Result.ErrorInvalidFile;
-            }
-            using (bitmap)
-            {
-                img = FromBitmap(bitmap);
-                Guid format = bitmap.RawFormat.Guid;
-                img.Format = format == ImageFormat.Png.Guid ? ImageXFormat.Png
-                    : format == ImageFormat.Jpeg.Guid ? ImageXFormat.Jpeg
-                    : format == ImageFormat.Gif.Guid ? ImageXFormat.Gif
-                    : format == ImageFormat.Tiff.Guid ? ImageXFormat.Tiff
-                    : format == ImageFormat.Bmp.Guid ? ImageXFormat.Bmp
-                    : ImageXFormat.Unknown;
-                img.Resolution = new SizeF(bitmap.HorizontalResolution, bitmap.VerticalResolution);
             }
             return Result.Ok;
         }
@@ -536,6 +574,322 @@ namespace Drarivan.ImagXpressSdk
                 bitmap.UnlockBits(bd);
             }
             return img;
+        }
+
+        #endregion
+
+        #region Raw
+
+        /// <summary>
+        /// Reads raw pixels: Stride bytes a row, bottom-up for Dib without TopDown; below 8 bits
+        /// packed from the high bit, else max(BytesPerPixel, BitsPerPixel's bytes) bytes each.
+        /// Dib colour is in Windows order (BGR, BGRA), Raw colour as named; 16-bit samples are
+        /// little-endian unless BigEndian. Gray and ColorMapped get a gray palette, Alpha is the
+        /// alpha of a black 32-bit image; HighGray keeps in Raw its BitsPerPixel bits whose top
+        /// is HighBitIndex (0: the top bit). Signed gray values move up by half their range.
+        /// </summary>
+        private static Result ReadRaw(byte[] bytes, LoadOptionsRawData o, out StubImage img)
+        {
+            img = null;
+            ImageXPixelFormat f = o.pixelFormat;
+            bool dib = (f & ImageXPixelFormat.Dib) != 0;
+            bool bigEndian = (f & ImageXPixelFormat.BigEndian) != 0;
+            bool bottomUp = dib && (f & ImageXPixelFormat.TopDown) == 0;
+            int bits = o.bitsPerPixel;
+            int size = Math.Max(o.bytesPerPixel, (bits + 7) / 8);
+            if ((bits >= 8 && (long)size * o.width > o.stride) || (long)o.stride * o.height > bytes.Length)
+            {
+                return Result.ErrorInvalidFile;
+            }
+
+            img = new StubImage();
+            img.Width = o.width;
+            img.Height = o.height;
+            img.Pixels = new int[o.width * o.height];
+            img.Format = ImageXFormat.Raw;
+            img.Compression = Compression.NoCompression;
+            int highBit = o.highBitIndex > 0 ? o.highBitIndex : bits - 1;
+            int significant = Math.Min(bits, highBit + 1);
+            int signBit = (f & ImageXPixelFormat.Signed) == 0 ? 0
+                : 1 << (((f & ImageXPixelFormat.HighGray) != 0 ? significant : bits) - 1);
+            if ((f & ImageXPixelFormat.HighGray) != 0)
+            {
+                img.BitsPerPixel = 16;
+                img.HighBits = significant;
+                img.Raw = new int[img.Pixels.Length];
+                img.ColorSpace = ColorSpace.Gray;
+            }
+            else if ((f & (ImageXPixelFormat.Gray | ImageXPixelFormat.ColorMapped)) != 0)
+            {
+                img.BitsPerPixel = bits;
+                img.Palette = GrayPalette(bits);
+                img.ColorSpace = (f & ImageXPixelFormat.Gray) != 0 ? ColorSpace.Gray : ColorSpace.Palette;
+            }
+            else
+            {
+                img.BitsPerPixel = (f & (ImageXPixelFormat.Argb | ImageXPixelFormat.Alpha)) != 0 ? 32 : 24;
+            }
+
+            for (int y = 0; y < img.Height; y++)
+            {
+                long row = (long)(bottomUp ? img.Height - 1 - y : y) * o.stride;
+                for (int x = 0; x < img.Width; x++)
+                {
+                    long at = row + (long)x * size;
+                    int i = y * img.Width + x;
+                    if (img.Raw != null)
+                    {
+                        int mask = (1 << significant) - 1;
+                        int v = ((int)ReadInt(bytes, at, size, bigEndian) >> (highBit + 1 - significant) & mask) ^ signBit;
+                        img.Raw[i] = v;
+                        img.Pixels[i] = GrayPalette8[v * 255 / mask];
+                    }
+                    else if (img.Palette != null)
+                    {
+                        int v = bits < 8 ? bytes[row + x * bits / 8] >> (8 - bits - x * bits % 8) & ((1 << bits) - 1) : bytes[at];
+                        img.Pixels[i] = img.Palette[v ^ signBit];
+                    }
+                    else
+                    {
+                        img.Pixels[i] = RawColor(bytes, at, f, dib, bigEndian);
+                    }
+                }
+            }
+            return Result.Ok;
+        }
+
+        private static readonly int[] GrayPalette8 = GrayPalette(8);
+
+        /// <summary>
+        /// One colour pixel of a raw file (see ReadRaw).
+        /// </summary>
+        private static int RawColor(byte[] b, long at, ImageXPixelFormat f, bool dib, bool bigEndian)
+        {
+            if ((f & ImageXPixelFormat.Rgb) != 0)
+            {
+                return dib ? Rgb(b[at + 2], b[at + 1], b[at]) : Rgb(b[at], b[at + 1], b[at + 2]);
+            }
+            if ((f & ImageXPixelFormat.Argb) != 0)
+            {
+                return dib ? Argb(b[at + 3], b[at + 2], b[at + 1], b[at]) : Argb(b[at], b[at + 1], b[at + 2], b[at + 3]);
+            }
+            if ((f & ImageXPixelFormat.Cmyk) != 0)
+            {
+                int k = 255 - b[at + 3];
+                return Rgb((255 - b[at]) * k / 255, (255 - b[at + 1]) * k / 255, (255 - b[at + 2]) * k / 255);
+            }
+            if ((f & ImageXPixelFormat.Alpha) != 0)
+            {
+                return Argb(b[at], 0, 0, 0);
+            }
+            int s = (int)ReadInt(b, at, 2, bigEndian);
+            return (f & ImageXPixelFormat.Rgb555) != 0
+                ? Rgb((s >> 10 & 31) * 255 / 31, (s >> 5 & 31) * 255 / 31, (s & 31) * 255 / 31)
+                : Rgb((s >> 11 & 31) * 255 / 31, (s >> 5 & 63) * 255 / 63, (s & 31) * 255 / 31);
+        }
+
+        /// <summary>
+        /// An unsigned integer of size bytes at an offset, in either byte order.
+        /// </summary>
+        private static long ReadInt(byte[] b, long at, int size, bool bigEndian)
+        {
+            long value = 0;
+            for (int i = 0; i < size; i++)
+            {
+                value |= (long)b[at + (bigEndian ? size - 1 - i : i)] << (8 * i);
+            }
+            return value;
+        }
+
+        #endregion
+
+        #region TIFF files
+
+        /// <summary>Bytes of one value of each TIFF field type (rationals: two longs).</summary>
+        private static readonly int[] TiffTypeSizes = { 0, 1, 1, 2, 4, 8, 1, 1, 2, 4, 8, 4, 8 };
+
+        /// <summary>
+        /// The offsets of a TIFF file's image file directories in chain order, or null when the
+        /// bytes are not a TIFF file.
+        /// </summary>
+        private static List<int> TiffDirectories(byte[] b, out bool bigEndian)
+        {
+            bigEndian = b.Length > 1 && b[0] == 'M' && b[1] == 'M';
+            if (b.Length < 8 || !(bigEndian || (b[0] == 'I' && b[1] == 'I')) || ReadInt(b, 2, 2, bigEndian) != 42)
+            {
+                return null;
+            }
+            List<int> directories = new List<int>();
+            long at = ReadInt(b, 4, 4, bigEndian);
+            while (at > 0 && at + 2 <= b.Length && !directories.Contains((int)at))
+            {
+                directories.Add((int)at);
+                long next = at + 2 + 12 * ReadInt(b, at, 2, bigEndian);
+                at = next + 4 <= b.Length ? ReadInt(b, next, 4, bigEndian) : 0;
+            }
+            return directories;
+        }
+
+        /// <summary>
+        /// The fields of the directory at an offset: number, type and values (an array of the
+        /// type's element type, rationals as numerator, denominator pairs; ASCII as a string).
+        /// Its orientation field is then set to 1 in b, so that decoding keeps the stored order.
+        /// </summary>
+        private static List<StubTag> TiffTags(byte[] b, int directory, bool bigEndian)
+        {
+            List<StubTag> tags = new List<StubTag>();
+            long count = ReadInt(b, directory, 2, bigEndian);
+            for (long entry = directory + 2; entry < directory + 2 + 12 * count && entry + 12 <= b.Length; entry += 12)
+            {
+                StubTag tag = new StubTag();
+                tag.Number = (int)ReadInt(b, entry, 2, bigEndian);
+                tag.Type = (TagTypes)ReadInt(b, entry + 2, 2, bigEndian);
+                long n = ReadInt(b, entry + 4, 4, bigEndian);
+                if (tag.Type < TagTypes.Byte || tag.Type > TagTypes.Double)
+                {
+                    continue;
+                }
+                int size = TiffTypeSizes[(int)tag.Type];
+                long at = n * size <= 4 ? entry + 8 : ReadInt(b, entry + 8, 4, bigEndian);
+                if (at + n * size > b.Length)
+                {
+                    continue;
+                }
+                if (tag.Type == TagTypes.Ascii)
+                {
+                    tag.Data = System.Text.Encoding.ASCII.GetString(b, (int)at, (int)n).TrimEnd('\0');
+                }
+                else
+                {
+                    if (size == 8 && tag.Type != TagTypes.Double)
+                    {
+                        size = 4;
+                        n *= 2;
+                    }
+                    Array values = Array.CreateInstance(TiffValue(0, tag.Type).GetType(), n);
+                    for (int i = 0; i < n; i++)
+                    {
+                        values.SetValue(TiffValue(ReadInt(b, at + i * size, size, bigEndian), tag.Type), i);
+                    }
+                    tag.Data = values;
+                }
+                if (tag.Number == 274 && tag.Type == TagTypes.Short)
+                {
+                    b[entry + (bigEndian ? 9 : 8)] = 1;
+                    b[entry + (bigEndian ? 8 : 9)] = 0;
+                }
+                tags.Add(tag);
+            }
+            return tags;
+        }
+
+        /// <summary>
+        /// A TIFF value as its field type's element type.
+        /// </summary>
+        private static object TiffValue(long v, TagTypes type)
+        {
+            switch (type)
+            {
+                case TagTypes.Byte: case TagTypes.Undefined: return (byte)v;
+                case TagTypes.SByte: return (sbyte)v;
+                case TagTypes.Short: return (ushort)v;
+                case TagTypes.SShort: return (short)v;
+                case TagTypes.Long: case TagTypes.Rational: return (uint)v;
+                case TagTypes.SLong: case TagTypes.SRational: return (int)v;
+                case TagTypes.Float: return BitConverter.ToSingle(BitConverter.GetBytes((int)v), 0);
+                default: return BitConverter.Int64BitsToDouble(v);
+            }
+        }
+
+        /// <summary>
+        /// Decodes the TIFF page whose directory starts at ifdOffset (0: the first) with that
+        /// directory's tags; a gray page keeps its depth (up to 8 bits), and the orientation tag
+        /// turns it when honorOrientation is set (System.Drawing gets it cleared, see TiffTags).
+        /// </summary>
+        private static Result ReadTiff(byte[] bytes, int ifdOffset, bool honorOrientation, out StubImage img)
+        {
+            img = null;
+            bool bigEndian;
+            List<int> directories = TiffDirectories(bytes, out bigEndian);
+            if (directories == null || directories.Count == 0)
+            {
+                return Result.ErrorInvalidFile;
+            }
+            int page = ifdOffset == 0 ? 0 : directories.IndexOf(ifdOffset);
+            if (page < 0)
+            {
+                return Result.ErrorInvalidOption;
+            }
+            byte[] copy = (byte[])bytes.Clone();
+            List<StubTag> tags = TiffTags(copy, directories[page], bigEndian);
+            Result result = ReadBitmap(copy, page, out img);
+            if (result != Result.Ok)
+            {
+                return result;
+            }
+            img.Tags = tags;
+            img.Format = ImageXFormat.Tiff;
+            int bits = TagValue(tags, 258, 1);
+            if (TagValue(tags, 262, 1) <= 1 && TagValue(tags, 277, 1) == 1 && bits <= 8 && img.BitsPerPixel > 8)
+            {
+                img.BitsPerPixel = bits == 1 ? 1 : bits <= 4 ? 4 : 8;
+                img.Palette = GrayPalette(img.BitsPerPixel);
+                img.ColorSpace = ColorSpace.Gray;
+                int levels = img.Palette.Length - 1;
+                for (int i = 0; i < img.Pixels.Length; i++)
+                {
+                    img.Pixels[i] = img.Palette[(Gray(img.Pixels[i]) * levels + 127) / 255];
+                }
+            }
+            if (honorOrientation)
+            {
+                Orient(img, TagValue(tags, 274, 1));
+            }
+            return Result.Ok;
+        }
+
+        /// <summary>
+        /// The first value of a numeric tag, or fallback when the image has no such tag.
+        /// </summary>
+        private static int TagValue(List<StubTag> tags, int number, int fallback)
+        {
+            StubTag tag = tags.Find(t => t.Number == number);
+            Array values = tag == null ? null : tag.Data as Array;
+            return values == null || values.Length == 0 ? fallback : Convert.ToInt32(values.GetValue(0));
+        }
+
+        /// <summary>
+        /// Turns stored pixels upright by a TIFF orientation (274): 2 to 4 mirror, 5 to 8 also
+        /// swap rows with columns (row 0 to the left or right side, column 0 to the top or bottom).
+        /// </summary>
+        private static void Orient(StubImage img, int orientation)
+        {
+            if (orientation < 2 || orientation > 8)
+            {
+                return;
+            }
+            bool swap = orientation >= 5;
+            bool flipColumns = orientation == 2 || orientation == 3 || orientation == 7 || orientation == 8;
+            bool flipRows = orientation == 3 || orientation == 4 || orientation == 6 || orientation == 7;
+            int width = swap ? img.Height : img.Width, height = swap ? img.Width : img.Height;
+            int[] pixels = new int[width * height];
+            for (int y = 0; y < height; y++)
+            {
+                for (int x = 0; x < width; x++)
+                {
+                    int column = swap ? y : x, row = swap ? x : y;
+                    column = flipColumns ? img.Width - 1 - column : column;
+                    row = flipRows ? img.Height - 1 - row : row;
+                    pixels[y * width + x] = img.Pixels[row * img.Width + column];
+                }
+            }
+            if (swap)
+            {
+                img.Resolution = new SizeF(img.Resolution.Height, img.Resolution.Width);
+            }
+            img.Width = width;
+            img.Height = height;
+            img.Pixels = pixels;
         }
 
         #endregion
