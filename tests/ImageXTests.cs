@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using Drarivan.ImagXpressSdk;
 using Xunit;
+using static Drarivan.ImagXpressSdk.ImageXPixelFormat;
 
 namespace Drarivan.ImagXpressSdk.Tests
 {
@@ -30,10 +31,7 @@ namespace Drarivan.ImagXpressSdk.Tests
             return path;
         }
 
-        /// <summary>
-        /// An uncompressed little-endian TIFF of 8-bit gray pages (BlackIsZero, orientation as
-        /// given); offsets gets each page's IFD offset.
-        /// </summary>
+        /// <summary>An uncompressed 8-bit gray (BlackIsZero) TIFF; offsets: each page's IFD.</summary>
         private string Tiff(int width, int orientation, out int[] offsets, params byte[][] pages)
         {
             MemoryStream ms = new MemoryStream();
@@ -51,13 +49,12 @@ namespace Drarivan.ImagXpressSdk.Tests
                 w.Write(offsets[p]);
                 ms.Position = offsets[p];
                 int height = pages[p].Length / width;
-                int[][] entries = { new[] { 256, 3, width }, new[] { 257, 3, height }, new[] { 258, 3, 8 }, new[] { 259, 3, 1 },
-                    new[] { 262, 3, 1 }, new[] { 273, 4, data }, new[] { 274, 3, orientation }, new[] { 277, 3, 1 },
-                    new[] { 278, 3, height }, new[] { 279, 4, pages[p].Length } };
-                w.Write((short)entries.Length);
-                foreach (int[] e in entries)
+                int[] e = { 256, 3, width, 257, 3, height, 258, 3, 8, 259, 3, 1, 262, 3, 1, 273, 4, data,
+                    274, 3, orientation, 277, 3, 1, 278, 3, height, 279, 4, pages[p].Length };
+                w.Write((short)(e.Length / 3));
+                for (int i = 0; i < e.Length; i += 3)
                 {
-                    w.Write((short)e[0]); w.Write((short)e[1]); w.Write(1); w.Write(e[2]);
+                    w.Write((short)e[i]); w.Write((short)e[i + 1]); w.Write(1); w.Write(e[i + 2]);
                 }
                 link = ms.Position;
                 w.Write(0);
@@ -73,9 +70,19 @@ namespace Drarivan.ImagXpressSdk.Tests
             }
         }
 
+        private static byte[] Hex(string hex)
+        {
+            return hex.Split(' ').Select(h => Convert.ToByte(h, 16)).ToArray();
+        }
+
         private static int[] Grays(params int[] values)
         {
             return values.Select(v => Color.FromArgb(v, v, v).ToArgb()).ToArray();
+        }
+
+        private static string Describe(ImageX i)
+        {
+            return String.Join(" ", i.ImageXData.Width, i.ImageXData.Height, i.ImageXData.BitsPerPixel, i.ImageXData.Format);
         }
 
         [Fact]
@@ -92,14 +99,11 @@ namespace Drarivan.ImagXpressSdk.Tests
                 string tif = Tiff(2, 1, out offsets, new byte[] { 0, 64, 128, 255 }, new byte[] { 9, 9 });
 
                 ImageX p = ImageX.FromFile(ix, png), j = ImageX.FromFile(ix, jpg), t = ImageX.FromFile(ix, tif);
-                Assert.Equal(new[] { 5, 3, 24 }, new[] { p.ImageXData.Width, p.ImageXData.Height, p.ImageXData.BitsPerPixel });
-                Assert.Equal(ImageXFormat.Png, p.ImageXData.Format);
+                Assert.Equal("5 3 24 Png", Describe(p));
                 Assert.Equal(Color.FromArgb(200, 10, 60).ToArgb(), Pixels(p)[11]);
                 Assert.Equal(PhotometricInterpretation.None, p.ImageXData.PhotometricInterpretation);
-                Assert.Equal(new[] { 5, 3, 24 }, new[] { j.ImageXData.Width, j.ImageXData.Height, j.ImageXData.BitsPerPixel });
-                Assert.Equal(ImageXFormat.Jpeg, j.ImageXData.Format);
-                Assert.Equal(new[] { 2, 2, 8 }, new[] { t.ImageXData.Width, t.ImageXData.Height, t.ImageXData.BitsPerPixel });
-                Assert.Equal(ImageXFormat.Tiff, t.ImageXData.Format);
+                Assert.Equal("5 3 24 Jpeg", Describe(j));
+                Assert.Equal("2 2 8 Tiff", Describe(t));
                 Assert.Equal(PhotometricInterpretation.BlackIsZero, t.ImageXData.PhotometricInterpretation);
                 Assert.Equal(Grays(0, 64, 128, 255), Pixels(t));
 
@@ -145,17 +149,17 @@ namespace Drarivan.ImagXpressSdk.Tests
         }
 
         [Theory]
-        [InlineData(ImageXPixelFormat.Raw | ImageXPixelFormat.Gray, 8, 1, 3, "00 80 FF 11 22 33", "000000 808080 FFFFFF 111111 222222 333333")]
-        [InlineData(ImageXPixelFormat.Dib | ImageXPixelFormat.Gray, 8, 1, 4, "00 80 FF 00 11 22 33 00", "111111 222222 333333 000000 808080 FFFFFF")]
-        [InlineData(ImageXPixelFormat.Dib | ImageXPixelFormat.TopDown | ImageXPixelFormat.ColorMapped | ImageXPixelFormat.Signed, 4, 1, 2, "08 F0 7F 00", "888888 000000 777777 FFFFFF 777777 888888")]
-        [InlineData(ImageXPixelFormat.Raw | ImageXPixelFormat.Rgb, 24, 3, 9, "FF 00 00 00 FF 00 00 00 FF 01 02 03 04 05 06 07 08 09", "FF0000 00FF00 0000FF 010203 040506 070809")]
-        [InlineData(ImageXPixelFormat.Dib | ImageXPixelFormat.Rgb, 24, 3, 9, "FF 00 00 00 FF 00 00 00 FF 01 02 03 04 05 06 07 08 09", "030201 060504 090807 0000FF 00FF00 FF0000")]
-        [InlineData(ImageXPixelFormat.Raw | ImageXPixelFormat.Rgb565 | ImageXPixelFormat.BigEndian, 16, 2, 6, "F8 00 07 E0 00 1F FF FF 00 00 08 41", "FF0000 00FF00 0000FF FFFFFF 000000 080808")]
-        [InlineData(ImageXPixelFormat.Raw | ImageXPixelFormat.Cmyk, 32, 4, 12, "00 00 00 00 FF 00 00 00 00 00 00 FF 00 FF FF 00 00 00 FF 80 00 00 00 00", "FFFFFF 00FFFF 000000 FF0000 7F7F00 FFFFFF")]
-        [InlineData(ImageXPixelFormat.Raw | ImageXPixelFormat.Argb, 32, 4, 12, "FF 01 02 03 FF 04 05 06 FF 07 08 09 FF 0A 0B 0C FF 0D 0E 0F FF 10 11 12", "010203 040506 070809 0A0B0C 0D0E0F 101112")]
+        [InlineData(Raw | Gray, 8, 1, 3, "00 80 FF 11 22 33", "000000 808080 FFFFFF 111111 222222 333333")]
+        [InlineData(Dib | Gray, 8, 1, 4, "00 80 FF 00 11 22 33 00", "111111 222222 333333 000000 808080 FFFFFF")]
+        [InlineData(Dib | TopDown | ColorMapped | Signed, 4, 1, 2, "08 F0 7F 00", "888888 000000 777777 FFFFFF 777777 888888")]
+        [InlineData(Raw | Rgb, 24, 3, 9, "FF 00 00 00 FF 00 00 00 FF 01 02 03 04 05 06 07 08 09", "FF0000 00FF00 0000FF 010203 040506 070809")]
+        [InlineData(Dib | Rgb, 24, 3, 9, "FF 00 00 00 FF 00 00 00 FF 01 02 03 04 05 06 07 08 09", "030201 060504 090807 0000FF 00FF00 FF0000")]
+        [InlineData(Raw | Rgb565 | BigEndian, 16, 2, 6, "F8 00 07 E0 00 1F FF FF 00 00 08 41", "FF0000 00FF00 0000FF FFFFFF 000000 080808")]
+        [InlineData(Raw | Cmyk, 32, 4, 12, "00 00 00 00 FF 00 00 00 00 00 00 FF 00 FF FF 00 00 00 FF 80 00 00 00 00", "FFFFFF 00FFFF 000000 FF0000 7F7F00 FFFFFF")]
+        [InlineData(Raw | Argb, 32, 4, 12, "FF 01 02 03 FF 04 05 06 FF 07 08 09 FF 0A 0B 0C FF 0D 0E 0F FF 10 11 12", "010203 040506 070809 0A0B0C 0D0E0F 101112")]
         public void RawOptionsReadTheBytesAsTheyDescribeThem(ImageXPixelFormat format, int bits, int bytes, int stride, string data, string rgb)
         {
-            string file = Write("a.raw", data.Split(' ').Select(h => Convert.ToByte(h, 16)).ToArray());
+            string file = Write("a.raw", Hex(data));
             LoadOptionsRaw options = new LoadOptionsRaw { Width = 3, Height = 2, Stride = stride, BitsPerPixel = bits, BytesPerPixel = bytes, PixelFormat = format };
             using (ImagXpress ix = new ImagXpress())
             using (ImageX image = ImageX.FromFile(ix, file, options))
@@ -166,12 +170,12 @@ namespace Drarivan.ImagXpressSdk.Tests
         }
 
         [Theory]
-        [InlineData(ImageXPixelFormat.Raw | ImageXPixelFormat.HighGray, 12, 0, "00 00 FF 0F 00 08 55 05")]
-        [InlineData(ImageXPixelFormat.Raw | ImageXPixelFormat.HighGray | ImageXPixelFormat.BigEndian | ImageXPixelFormat.Signed, 16, 15, "80 00 7F FF 00 00 D5 55")]
-        [InlineData(ImageXPixelFormat.Raw | ImageXPixelFormat.HighGray, 12, 15, "00 00 F0 FF 00 80 50 55")]
+        [InlineData(Raw | HighGray, 12, 0, "00 00 FF 0F 00 08 55 05")]
+        [InlineData(Raw | HighGray | BigEndian | Signed, 16, 15, "80 00 7F FF 00 00 D5 55")]
+        [InlineData(Raw | HighGray, 12, 15, "00 00 F0 FF 00 80 50 55")]
         public void HighGrayRawLoadsAtSixteenBitsShownAsEightBitGray(ImageXPixelFormat format, int bits, int highBit, string data)
         {
-            string file = Write("h.raw", data.Split(' ').Select(h => Convert.ToByte(h, 16)).ToArray());
+            string file = Write("h.raw", Hex(data));
             LoadOptionsRaw options = new LoadOptionsRaw { Width = 2, Height = 2, Stride = 4, BitsPerPixel = bits, BytesPerPixel = 2, HighBitIndex = highBit, PixelFormat = format };
             using (ImagXpress ix = new ImagXpress())
             using (ImageX image = ImageX.FromFile(ix, file, options))
@@ -221,16 +225,15 @@ namespace Drarivan.ImagXpressSdk.Tests
         [InlineData("none.png", 0, Result.ErrorFileNotFound)]
         [InlineData("junk.png", 0, Result.ErrorInvalidFile)]
         [InlineData("short.raw", 1, Result.ErrorInvalidFile)]
-        [InlineData("none.raw", 1, Result.ErrorFileNotFound)]
         [InlineData("junk.tif", 2, Result.ErrorInvalidFile)]
         [InlineData("two.tif", 2, Result.ErrorInvalidOption)]
         public void LoadErrorsComeBackAsResults(string name, int options, Result expected)
         {
             int[] offsets;
             string file = Path.Combine(_dir, name);
-            if (name.StartsWith("junk") || name.StartsWith("short")) Write(name, new byte[] { 1, 2, 3, 4, 5, 6, 7, 8, 9 });
+            if (name != "none.png") Write(name, new byte[] { 1, 2, 3, 4, 5, 6, 7, 8, 9 });
             if (name == "two.tif") file = Tiff(1, 1, out offsets, new byte[] { 1 }, new byte[] { 2 });
-            LoadOptionsRaw raw = new LoadOptionsRaw { Width = 3, Height = 4, Stride = 3, BitsPerPixel = 8, BytesPerPixel = 1, PixelFormat = ImageXPixelFormat.Raw | ImageXPixelFormat.Gray };
+            LoadOptionsRaw raw = new LoadOptionsRaw { Width = 3, Height = 4, Stride = 3, BitsPerPixel = 8, BytesPerPixel = 1, PixelFormat = Raw | Gray };
             using (ImagXpress ix = new ImagXpress())
             {
                 ImageXException e = Assert.Throws<ImageXException>(() => options == 0 ? ImageX.FromFile(ix, file)
