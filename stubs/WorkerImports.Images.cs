@@ -597,7 +597,11 @@ namespace Drarivan.ImagXpressSdk
             bool bottomUp = dib && (f & ImageXPixelFormat.TopDown) == 0;
             int bits = o.bitsPerPixel;
             int size = Math.Max(o.bytesPerPixel, (bits + 7) / 8);
-            if ((bits >= 8 && (long)size * o.width > o.stride) || (long)o.stride * o.height > bytes.Length)
+            if (bits >= 8 && (long)size * o.width > o.stride)
+            {
+                return Result.ErrorInvalidOption;
+            }
+            if ((long)o.stride * o.height > bytes.Length)
             {
                 return Result.ErrorInvalidFile;
             }
