@@ -265,6 +265,10 @@ namespace Drarivan.ImagXpressSdk
                 FixRedeyes(img, proc, null, precision == RedeyePrecision.HighPrecision ? 60 : 40, eyeShade, eyeGlare, false));
         }
 
+        /// <summary>
+        /// Adds a rectangle for AutoRemoveRedeye to search. The pixels stay, so it goes through
+        /// Query and Blend's copy of the image is kept.
+        /// </summary>
         internal static Result IX_AddRedeyeRectangle(IntPtr image, int processorId, out int index, int xPos, int yPos, int width, int height, int confidence)
         {
             int added = -1;
