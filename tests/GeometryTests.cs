@@ -53,12 +53,14 @@ namespace Drarivan.ImagXpressSdk.Tests
         [InlineData("mirror", 40, 30, 39, 0, 0, 24)]
         [InlineData("rotate90", 30, 40, 0, 39, 24, 20)]
         [InlineData("rotate-90", 30, 40, 29, 0, 5, 20)]
-        public void FlipMirrorAndQuarterTurnsMoveTheMarkers(string op, int width, int height, int redX, int redY, int blueX, int blueY)
+        [InlineData("tile", 80, 60, 40, 30, 45, 54)]
+        public void FlipMirrorTurnAndTileMoveTheMarkers(string op, int width, int height, int redX, int redY, int blueX, int blueY)
         {
             using (Bitmap result = Do(Picture(), p =>
             {
                 if (op == "flip") p.Flip();
                 else if (op == "mirror") p.Mirror();
+                else if (op == "tile") p.Tile(new Size(80, 60));
                 else p.Rotate(op == "rotate90" ? 90 : -90);
             }))
             {
