@@ -1,0 +1,322 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using Drarivan.ImagXpressSdk;
+using Xunit;
+
+namespace Drarivan.ImagXpressSdk.Tests
+{
+    public class DocumentTests
+    {
+        /// <summary>A white 24-bit page with whatever draw puts on it.</summary>
+        private static Bitmap Page(int w, int h, Action<Graphics> draw)
+        {
+            Bitmap page = new Bitmap(w, h, PixelFormat.Format24bppRgb);
+            using (Graphics g = Graphics.FromImage(page))
+            {
+                g.Clear(Color.White);
+                draw(g);
+            }
+            return page;
+        }
+
+        /// <summary>Five 240 x 6 black bars turned counter-clockwise by degrees about the centre.</summary>
+        private static Bitmap Bars(float degrees)
+        {
+            return Page(320, 240, g =>
+            {
+                g.TranslateTransform(160, 120);
+                g.RotateTransform(-degrees);
+                for (int i = -2; i <= 2; i++) g.FillRectangle(Brushes.Black, -120, i * 30 - 3, 240, 6);
+            });
+        }
+
+        /// <summary>Runs op on the page and returns the image it leaves.</summary>
+        private static Bitmap Run(Bitmap page, Action<Processor> op)
+        {
+            using (page)
+            using (ImagXpress ix = new ImagXpress())
+            using (ImageX image = ImageX.FromBitmap(ix, page))
+            using (Processor processor = new Processor(ix, image))
+            {
+                op(processor);
+                return processor.Image.ToBitmap();
+            }
+        }
+
+        private static bool Black(Bitmap b, int x, int y)
+        {
+            return b.GetPixel(x, y).GetBrightness() < 0.5f;
+        }
+
+        /// <summary>Mean row of the black pixels of column x between rows y0 and y1.</summary>
+        private static double RowCentre(Bitmap b, int x, int y0, int y1)
+        {
+            double sum = 0, n = 0;
+            for (int y = y0; y <= y1; y++) if (Black(b, x, y)) { sum += y; n++; }
+            return sum / n;
+        }
+
+        private static Bitmap Ramp()
+        {
+            Bitmap ramp = new Bitmap(256, 2, PixelFormat.Format24bppRgb);
+            for (int x = 0; x < 256; x++) for (int y = 0; y < 2; y++) ramp.SetPixel(x, y, Color.FromArgb(x, x, x));
+            return ramp;
+        }
+
+        [Theory]
+        [InlineData(BinarizeMode.LowThreshold, 128, 255)]
+        [InlineData(BinarizeMode.LowAndHighThreshold, 50, 200)]
+        public void BinarizeSplitsAGrayRampAtTheThresholds(BinarizeMode mode, int low, int high)
+        {
+            bool modified = false;
+            using (Bitmap result = Run(Ramp(), p =>
+            {
+                p.Binarize(mode, low, high, 0, 1, 0, 0, BinarizeBlur.NoBlur);
+                modified = p.ImageWasModified;
+            }))
+            {
+                Assert.True(modified);
+                Assert.Equal(PixelFormat.Format1bppIndexed, result.PixelFormat);
+                for (int x = 0; x < 256; x++) Assert.Equal(x < low || x > high, Black(result, x, 1));
+            }
+        }
+
+        [Fact]
+        public void AdaptiveThresholdFollowsTheLocalBrightness()
+        {
+            Bitmap page = Page(160, 60, g =>
+            {
+                g.FillRectangle(new SolidBrush(Color.FromArgb(220, 220, 220)), 0, 0, 80, 60);
+                g.FillRectangle(new SolidBrush(Color.FromArgb(90, 90, 90)), 80, 0, 80, 60);
+                g.FillRectangle(new SolidBrush(Color.FromArgb(160, 160, 160)), 30, 25, 10, 10);
+                g.FillRectangle(new SolidBrush(Color.FromArgb(30, 30, 30)), 115, 25, 10, 10);
+            });
+            using (Bitmap result = Run(page, p => p.Binarize(BinarizeMode.AdaptiveThreshold, 255, 255, 0, 8, 10, 0, BinarizeBlur.NoBlur)))
+            {
+                Assert.True(Black(result, 35, 30) && Black(result, 120, 30));
+                Assert.False(Black(result, 10, 5) || Black(result, 140, 5));
+            }
+        }
+
+        [Theory]
+        [InlineData(0, BinarizeBlur.NoBlur, false, true)]
+        [InlineData(64, BinarizeBlur.NoBlur, true, true)]
+        [InlineData(0, BinarizeBlur.SmartBlur, false, true)]
+        [InlineData(0, BinarizeBlur.GaussianBlur, false, false)]
+        public void LceAndBlurDecideFaintMarksAndSpecks(int lce, BinarizeBlur blur, bool blockBlack, bool speckBlack)
+        {
+            Bitmap page = Page(60, 40, g => g.FillRectangle(new SolidBrush(Color.FromArgb(160, 160, 160)), 10, 10, 12, 12));
+            page.SetPixel(45, 20, Color.Black);
+            using (Bitmap result = Run(page, p => p.Binarize(BinarizeMode.LowThreshold, 128, 255, 0, 4, 0, lce, blur)))
+            {
+                Assert.Equal(blockBlack, Black(result, 16, 16));
+                Assert.Equal(speckBlack, Black(result, 45, 20));
+            }
+        }
+
+        [Fact]
+        public void GridAngleTurnsTheResultAndBadEnumsAreRefused()
+        {
+            Bitmap page = Page(40, 20, g => g.FillRectangle(Brushes.Black, 0, 0, 4, 4));
+            using (Bitmap result = Run(page, p =>
+            {
+                p.Binarize(BinarizeMode.LowThreshold, 128, 255, 90, 1, 0, 0, BinarizeBlur.NoBlur);
+                foreach (Action bad in new Action[] { () => p.Binarize((BinarizeMode)9, 128, 255, 0, 1, 0, 0, BinarizeBlur.NoBlur),
+                    () => p.Deskew((DeskewType)7), () => p.DocumentDilate(1, (EnhancementDirection)4) })
+                {
+                    Assert.Equal(Result.ErrorInvalidOption, Assert.Throws<ProcessorException>(bad).Result);
+                }
+            }))
+            {
+                Assert.Equal(new Size(20, 40), result.Size);
+                Assert.True(Black(result, 1, 38));
+                Assert.False(Black(result, 1, 1));
+            }
+        }
+
+        [Fact]
+        public void AutoBinarizeReportsTheThresholdItChose()
+        {
+            Bitmap page = Page(120, 60, g =>
+            {
+                g.Clear(Color.FromArgb(220, 220, 220));
+                for (int i = 0; i < 3; i++) g.FillRectangle(new SolidBrush(Color.FromArgb(40, 40, 40)), 10 + i * 35, 20, 20, 12);
+            });
+            using (Bitmap result = Run(page, p =>
+            {
+                p.AutoBinarize();
+                Assert.Equal(BinarizeMode.LowThreshold, p.BinarizeMode);
+                Assert.InRange(p.BinarizeLowThreshold, 41, 220);
+                Assert.Equal(3, p.CountOfObjectsFound);
+                Assert.True(p.ImageWasModified);
+                p.Binarize(BinarizeMode.LowThreshold, 30, 255, 0, 1, 0, 0, BinarizeBlur.NoBlur);
+                p.AutoBinarize2();
+                Assert.Equal(30, p.BinarizeLowThreshold);
+            }))
+            {
+                Assert.Equal(PixelFormat.Format1bppIndexed, result.PixelFormat);
+                Assert.True(Black(result, 20, 25));
+                Assert.False(Black(result, 5, 5));
+            }
+        }
+
+        [Fact]
+        public void DeskewLevelsBarsDrawnAtThreeDegrees()
+        {
+            double angle = 0, confidence = 0;
+            int lines = 0;
+            using (Bitmap result = Run(Bars(3), p =>
+            {
+                p.BackgroundColor = Color.White;
+                p.Deskew();
+                angle = p.RotationAngle;
+                confidence = p.Confidence;
+                lines = p.CountOfLinesFound;
+            }))
+            {
+                Assert.InRange(angle, 2.7, 3.3);
+                Assert.InRange(confidence, 50, 100);
+                Assert.Equal(5, lines);
+                Assert.InRange(RowCentre(result, 70, 105, 135) - RowCentre(result, 250, 105, 135), -1.0, 1.0);
+            }
+        }
+
+        [Theory]
+        [InlineData(3f, DeskewType.Fine, true)]
+        [InlineData(30f, DeskewType.Degrees45, true)]
+        [InlineData(3f, DeskewType.Disabled, false)]
+        public void DeskewTypesSetTheSearchAndWhetherToTurn(float degrees, DeskewType type, bool turned)
+        {
+            double angle = 0;
+            using (Bitmap result = Run(Bars(degrees), p => { p.Deskew(type); angle = p.RotationAngle; }))
+            {
+                Assert.InRange(angle, degrees - 0.3, degrees + 0.3);
+                Assert.Equal(turned, Math.Abs(RowCentre(result, 130, 105, 135) - RowCentre(result, 190, 105, 135)) < 1);
+            }
+        }
+
+        [Theory]
+        [InlineData(0.3, 50, true, true)]
+        [InlineData(0.3, 50, false, true)]
+        [InlineData(5.0, 0, false, false)]
+        [InlineData(0.3, 100, false, false)]
+        public void DocumentDeskewTurnsOnlyPastItsMinimums(double minAngle, short minConfidence, bool keepSize, bool turned)
+        {
+            double angle = 0;
+            using (Bitmap result = Run(Bars(3), p => { p.DocumentDeskew(minAngle, minConfidence, Color.Black, keepSize, 50); angle = p.RotationAngle; }))
+            {
+                Assert.InRange(angle, 2.7, 3.3);
+                Assert.Equal(turned && !keepSize, result.Width > 320);
+                Assert.Equal(turned, Black(result, 0, 0));
+            }
+        }
+
+        [Fact]
+        public void DespeckleRemovesSpecksInTheAreaAndKeepsALetter()
+        {
+            int specks = 0;
+            Bitmap page = Page(100, 60, g => g.FillRectangle(Brushes.Black, 20, 20, 12, 16));
+            page.SetPixel(5, 5, Color.Black);
+            page.SetPixel(25, 28, Color.White);
+            page.SetPixel(80, 40, Color.Black);
+            using (Bitmap result = Run(page, p =>
+            {
+                p.SetArea(new RectangleF(0, 0, 50, 60));
+                p.EnableArea = true;
+                p.DocumentDespeckle(2, 2);
+                specks = p.CountOfSpecsFound;
+            }))
+            {
+                Assert.Equal(2, specks);
+                Assert.False(Black(result, 5, 5));
+                Assert.True(Black(result, 25, 28) && Black(result, 20, 20) && Black(result, 31, 35));
+                Assert.True(Black(result, 80, 40));
+            }
+        }
+
+        [Theory]
+        [InlineData(20, true)]
+        [InlineData(0, false)]
+        public void LineRemovalRemovesLinesAndRepairsCrossedCharacters(short repair, bool strokeKept)
+        {
+            int lines = 0;
+            Bitmap page = Page(200, 100, g =>
+            {
+                g.FillRectangle(Brushes.Black, 10, 20, 160, 2);
+                g.FillRectangle(Brushes.Black, 185, 5, 2, 90);
+                g.FillRectangle(Brushes.Black, 150, 50, 20, 20);
+                g.FillRectangle(Brushes.Black, 60, 15, 3, 12);
+            });
+            using (Bitmap result = Run(page, p => { p.DocumentLineRemoval(50, 20, 10.0, 1, repair); lines = p.CountOfLinesFound; }))
+            {
+                Assert.Equal(2, lines);
+                Assert.False(Black(result, 30, 20) || Black(result, 185, 50));
+                Assert.True(Black(result, 160, 60) && Black(result, 61, 16) && Black(result, 61, 25));
+                Assert.Equal(strokeKept, Black(result, 61, 21));
+            }
+        }
+
+        [Theory]
+        [InlineData(false, EnhancementDirection.Horizontal, true, false)]
+        [InlineData(false, EnhancementDirection.Vertical, false, true)]
+        [InlineData(false, EnhancementDirection.All, true, true)]
+        [InlineData(true, EnhancementDirection.Horizontal, true, false)]
+        [InlineData(true, EnhancementDirection.Vertical, false, true)]
+        public void DilateAndErodeWorkInTheirDirection(bool erode, EnhancementDirection direction, bool sides, bool ends)
+        {
+            Bitmap page = Page(60, 60, g => g.FillRectangle(Brushes.Black, 20, 20, 10, 10));
+            int edge = erode ? 21 : 18;
+            using (Bitmap result = Run(page, p => { if (erode) p.DocumentErode(20, direction); else p.DocumentDilate(20, direction); }))
+            {
+                Assert.Equal(sides, Black(result, edge, 25) != erode);
+                Assert.Equal(ends, Black(result, 25, edge) != erode);
+                Assert.True(Black(result, 25, 25));
+            }
+        }
+
+        [Theory]
+        [InlineData(0, 0, 0, 0, true, 1)]
+        [InlineData(40, 0, 60, 60, false, 0)]
+        public void BlobRemovalTakesObjectsWithinTheCountsInTheArea(int x, int y, int w, int h, bool smallGone, int found)
+        {
+            int count = -1;
+            Bitmap page = Page(100, 60, g =>
+            {
+                g.FillRectangle(Brushes.Black, 5, 5, 10, 10);
+                g.FillRectangle(Brushes.Black, 50, 20, 30, 30);
+                g.DrawRectangle(Pens.Black, 5, 30, 16, 16);
+            });
+            using (Bitmap result = Run(page, p => { p.DocumentBlobRemoval(new Rectangle(x, y, w, h), 50, 300, 50); count = p.CountOfObjectsFound; }))
+            {
+                Assert.Equal(found, count);
+                Assert.Equal(smallGone, !Black(result, 10, 10));
+                Assert.True(Black(result, 60, 30) && Black(result, 5, 38));
+            }
+            ProcessorException e = Assert.Throws<ProcessorException>(() => Run(Page(20, 20, g => { }), p => p.DocumentBlobRemoval(new Rectangle(50, 50, 10, 10))));
+            Assert.Equal(Result.ErrorInvalidOption, e.Result);
+        }
+
+        [Theory]
+        [InlineData("specks", 0, 5, false, true)]
+        [InlineData("text", 0, 5, false, false)]
+        [InlineData("text", 40, 5, false, true)]
+        [InlineData("dots", 0, 0, false, true)]
+        [InlineData("dots", 0, 5, false, false)]
+        [InlineData("frame", 0, 5, false, false)]
+        [InlineData("frame", 0, 5, true, true)]
+        public void BlankPageDetectJudgesWhatIsLeft(string kind, int margin, int gapFill, bool ignoreBorder, bool blank)
+        {
+            bool detected = !blank;
+            Bitmap page = Page(200, 150, g =>
+            {
+                if (kind == "specks") foreach (int x in new[] { 20, 90, 170 }) g.FillRectangle(Brushes.Black, x, x / 2, 2, 2);
+                if (kind == "text") for (int i = 0; i < 4; i++) g.FillRectangle(Brushes.Black, 5 + i * 8, 10, 6, 12);
+                if (kind == "dots") for (int i = 0; i < 12; i++) g.FillRectangle(Brushes.Black, 60 + i * 6, 70, 3, 3);
+                if (kind == "frame") g.DrawRectangle(new Pen(Color.Black, 4), 0, 0, 199, 149);
+            });
+            Run(page, p => { p.DocumentBlankPageDetect(margin, 10, gapFill, ignoreBorder); detected = p.BlankPageDetected; }).Dispose();
+            Assert.Equal(blank, detected);
+        }
+    }
+}
