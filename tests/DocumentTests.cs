@@ -8,7 +8,6 @@ namespace Drarivan.ImagXpressSdk.Tests
 {
     public class DocumentTests
     {
-        /// <summary>A white 24-bit page with whatever draw puts on it.</summary>
         private static Bitmap Page(int w, int h, Action<Graphics> draw)
         {
             Bitmap page = new Bitmap(w, h, PixelFormat.Format24bppRgb);
@@ -20,18 +19,22 @@ namespace Drarivan.ImagXpressSdk.Tests
             return page;
         }
 
-        /// <summary>Five 240 x 6 black bars turned counter-clockwise by degrees about the centre.</summary>
+        private static void Fill(Graphics g, int gray, int x, int y, int w, int h)
+        {
+            using (Brush brush = new SolidBrush(Color.FromArgb(gray, gray, gray))) g.FillRectangle(brush, x, y, w, h);
+        }
+
+        /// <summary>Five 240 x 6 bars turned counter-clockwise by degrees about the centre.</summary>
         private static Bitmap Bars(float degrees)
         {
             return Page(320, 240, g =>
             {
                 g.TranslateTransform(160, 120);
                 g.RotateTransform(-degrees);
-                for (int i = -2; i <= 2; i++) g.FillRectangle(Brushes.Black, -120, i * 30 - 3, 240, 6);
+                for (int i = -2; i <= 2; i++) Fill(g, 0, -120, i * 30 - 3, 240, 6);
             });
         }
 
-        /// <summary>Runs op on the page and returns the image it leaves.</summary>
         private static Bitmap Run(Bitmap page, Action<Processor> op)
         {
             using (page)
@@ -49,19 +52,12 @@ namespace Drarivan.ImagXpressSdk.Tests
             return b.GetPixel(x, y).GetBrightness() < 0.5f;
         }
 
-        /// <summary>Mean row of the black pixels of column x between rows y0 and y1.</summary>
-        private static double RowCentre(Bitmap b, int x, int y0, int y1)
+        /// <summary>The middle bar's mean row at column x.</summary>
+        private static double Row(Bitmap b, int x)
         {
             double sum = 0, n = 0;
-            for (int y = y0; y <= y1; y++) if (Black(b, x, y)) { sum += y; n++; }
+            for (int y = 105; y <= 135; y++) if (Black(b, x, y)) { sum += y; n++; }
             return sum / n;
-        }
-
-        private static Bitmap Ramp()
-        {
-            Bitmap ramp = new Bitmap(256, 2, PixelFormat.Format24bppRgb);
-            for (int x = 0; x < 256; x++) for (int y = 0; y < 2; y++) ramp.SetPixel(x, y, Color.FromArgb(x, x, x));
-            return ramp;
         }
 
         [Theory]
@@ -69,16 +65,16 @@ namespace Drarivan.ImagXpressSdk.Tests
         [InlineData(BinarizeMode.LowAndHighThreshold, 50, 200)]
         public void BinarizeSplitsAGrayRampAtTheThresholds(BinarizeMode mode, int low, int high)
         {
-            bool modified = false;
-            using (Bitmap result = Run(Ramp(), p =>
+            Bitmap ramp = new Bitmap(256, 1, PixelFormat.Format24bppRgb);
+            for (int x = 0; x < 256; x++) ramp.SetPixel(x, 0, Color.FromArgb(x, x, x));
+            using (Bitmap result = Run(ramp, p =>
             {
                 p.Binarize(mode, low, high, 0, 1, 0, 0, BinarizeBlur.NoBlur);
-                modified = p.ImageWasModified;
+                Assert.True(p.ImageWasModified);
             }))
             {
-                Assert.True(modified);
                 Assert.Equal(PixelFormat.Format1bppIndexed, result.PixelFormat);
-                for (int x = 0; x < 256; x++) Assert.Equal(x < low || x > high, Black(result, x, 1));
+                for (int x = 0; x < 256; x++) Assert.Equal(x < low || x > high, Black(result, x, 0));
             }
         }
 
@@ -87,10 +83,10 @@ namespace Drarivan.ImagXpressSdk.Tests
         {
             Bitmap page = Page(160, 60, g =>
             {
-                g.FillRectangle(new SolidBrush(Color.FromArgb(220, 220, 220)), 0, 0, 80, 60);
-                g.FillRectangle(new SolidBrush(Color.FromArgb(90, 90, 90)), 80, 0, 80, 60);
-                g.FillRectangle(new SolidBrush(Color.FromArgb(160, 160, 160)), 30, 25, 10, 10);
-                g.FillRectangle(new SolidBrush(Color.FromArgb(30, 30, 30)), 115, 25, 10, 10);
+                Fill(g, 220, 0, 0, 80, 60);
+                Fill(g, 90, 80, 0, 80, 60);
+                Fill(g, 160, 30, 25, 10, 10);
+                Fill(g, 30, 115, 25, 10, 10);
             });
             using (Bitmap result = Run(page, p => p.Binarize(BinarizeMode.AdaptiveThreshold, 255, 255, 0, 8, 10, 0, BinarizeBlur.NoBlur)))
             {
@@ -106,7 +102,7 @@ namespace Drarivan.ImagXpressSdk.Tests
         [InlineData(0, BinarizeBlur.GaussianBlur, false, false)]
         public void LceAndBlurDecideFaintMarksAndSpecks(int lce, BinarizeBlur blur, bool blockBlack, bool speckBlack)
         {
-            Bitmap page = Page(60, 40, g => g.FillRectangle(new SolidBrush(Color.FromArgb(160, 160, 160)), 10, 10, 12, 12));
+            Bitmap page = Page(60, 40, g => Fill(g, 160, 10, 10, 12, 12));
             page.SetPixel(45, 20, Color.Black);
             using (Bitmap result = Run(page, p => p.Binarize(BinarizeMode.LowThreshold, 128, 255, 0, 4, 0, lce, blur)))
             {
@@ -116,22 +112,21 @@ namespace Drarivan.ImagXpressSdk.Tests
         }
 
         [Fact]
-        public void GridAngleTurnsTheResultAndBadEnumsAreRefused()
+        public void GridAngleTurnsTheResultAndBadArgumentsAreRefused()
         {
-            Bitmap page = Page(40, 20, g => g.FillRectangle(Brushes.Black, 0, 0, 4, 4));
-            using (Bitmap result = Run(page, p =>
+            using (Bitmap result = Run(Page(40, 20, g => Fill(g, 0, 0, 0, 4, 4)), p =>
             {
                 p.Binarize(BinarizeMode.LowThreshold, 128, 255, 90, 1, 0, 0, BinarizeBlur.NoBlur);
                 foreach (Action bad in new Action[] { () => p.Binarize((BinarizeMode)9, 128, 255, 0, 1, 0, 0, BinarizeBlur.NoBlur),
-                    () => p.Deskew((DeskewType)7), () => p.DocumentDilate(1, (EnhancementDirection)4) })
+                    () => p.Deskew((DeskewType)7), () => p.DocumentDilate(1, (EnhancementDirection)4),
+                    () => p.DocumentBlobRemoval(new Rectangle(50, 50, 10, 10)) })
                 {
                     Assert.Equal(Result.ErrorInvalidOption, Assert.Throws<ProcessorException>(bad).Result);
                 }
             }))
             {
                 Assert.Equal(new Size(20, 40), result.Size);
-                Assert.True(Black(result, 1, 38));
-                Assert.False(Black(result, 1, 1));
+                Assert.True(Black(result, 1, 38) && !Black(result, 1, 1));
             }
         }
 
@@ -140,8 +135,8 @@ namespace Drarivan.ImagXpressSdk.Tests
         {
             Bitmap page = Page(120, 60, g =>
             {
-                g.Clear(Color.FromArgb(220, 220, 220));
-                for (int i = 0; i < 3; i++) g.FillRectangle(new SolidBrush(Color.FromArgb(40, 40, 40)), 10 + i * 35, 20, 20, 12);
+                Fill(g, 220, 0, 0, 120, 60);
+                for (int i = 0; i < 3; i++) Fill(g, 40, 10 + i * 35, 20, 20, 12);
             });
             using (Bitmap result = Run(page, p =>
             {
@@ -156,29 +151,23 @@ namespace Drarivan.ImagXpressSdk.Tests
             }))
             {
                 Assert.Equal(PixelFormat.Format1bppIndexed, result.PixelFormat);
-                Assert.True(Black(result, 20, 25));
-                Assert.False(Black(result, 5, 5));
+                Assert.True(Black(result, 20, 25) && !Black(result, 5, 5));
             }
         }
 
         [Fact]
         public void DeskewLevelsBarsDrawnAtThreeDegrees()
         {
-            double angle = 0, confidence = 0;
-            int lines = 0;
             using (Bitmap result = Run(Bars(3), p =>
             {
                 p.BackgroundColor = Color.White;
                 p.Deskew();
-                angle = p.RotationAngle;
-                confidence = p.Confidence;
-                lines = p.CountOfLinesFound;
+                Assert.InRange(p.RotationAngle, 2.7, 3.3);
+                Assert.InRange(p.Confidence, 50, 100);
+                Assert.Equal(5, p.CountOfLinesFound);
             }))
             {
-                Assert.InRange(angle, 2.7, 3.3);
-                Assert.InRange(confidence, 50, 100);
-                Assert.Equal(5, lines);
-                Assert.InRange(RowCentre(result, 70, 105, 135) - RowCentre(result, 250, 105, 135), -1.0, 1.0);
+                Assert.InRange(Row(result, 70) - Row(result, 250), -1.0, 1.0);
             }
         }
 
@@ -188,11 +177,13 @@ namespace Drarivan.ImagXpressSdk.Tests
         [InlineData(3f, DeskewType.Disabled, false)]
         public void DeskewTypesSetTheSearchAndWhetherToTurn(float degrees, DeskewType type, bool turned)
         {
-            double angle = 0;
-            using (Bitmap result = Run(Bars(degrees), p => { p.Deskew(type); angle = p.RotationAngle; }))
+            using (Bitmap result = Run(Bars(degrees), p =>
             {
-                Assert.InRange(angle, degrees - 0.3, degrees + 0.3);
-                Assert.Equal(turned, Math.Abs(RowCentre(result, 130, 105, 135) - RowCentre(result, 190, 105, 135)) < 1);
+                p.Deskew(type);
+                Assert.InRange(p.RotationAngle, degrees - 0.3, degrees + 0.3);
+            }))
+            {
+                Assert.Equal(turned, Math.Abs(Row(result, 130) - Row(result, 190)) < 1);
             }
         }
 
@@ -203,10 +194,12 @@ namespace Drarivan.ImagXpressSdk.Tests
         [InlineData(0.3, 100, false, false)]
         public void DocumentDeskewTurnsOnlyPastItsMinimums(double minAngle, short minConfidence, bool keepSize, bool turned)
         {
-            double angle = 0;
-            using (Bitmap result = Run(Bars(3), p => { p.DocumentDeskew(minAngle, minConfidence, Color.Black, keepSize, 50); angle = p.RotationAngle; }))
+            using (Bitmap result = Run(Bars(3), p =>
             {
-                Assert.InRange(angle, 2.7, 3.3);
+                p.DocumentDeskew(minAngle, minConfidence, Color.Black, keepSize, 50);
+                Assert.InRange(p.RotationAngle, 2.7, 3.3);
+            }))
+            {
                 Assert.Equal(turned && !keepSize, result.Width > 320);
                 Assert.Equal(turned, Black(result, 0, 0));
             }
@@ -215,8 +208,7 @@ namespace Drarivan.ImagXpressSdk.Tests
         [Fact]
         public void DespeckleRemovesSpecksInTheAreaAndKeepsALetter()
         {
-            int specks = 0;
-            Bitmap page = Page(100, 60, g => g.FillRectangle(Brushes.Black, 20, 20, 12, 16));
+            Bitmap page = Page(100, 60, g => Fill(g, 0, 20, 20, 12, 16));
             page.SetPixel(5, 5, Color.Black);
             page.SetPixel(25, 28, Color.White);
             page.SetPixel(80, 40, Color.Black);
@@ -225,13 +217,11 @@ namespace Drarivan.ImagXpressSdk.Tests
                 p.SetArea(new RectangleF(0, 0, 50, 60));
                 p.EnableArea = true;
                 p.DocumentDespeckle(2, 2);
-                specks = p.CountOfSpecsFound;
+                Assert.Equal(2, p.CountOfSpecsFound);
             }))
             {
-                Assert.Equal(2, specks);
                 Assert.False(Black(result, 5, 5));
-                Assert.True(Black(result, 25, 28) && Black(result, 20, 20) && Black(result, 31, 35));
-                Assert.True(Black(result, 80, 40));
+                Assert.True(Black(result, 25, 28) && Black(result, 20, 20) && Black(result, 31, 35) && Black(result, 80, 40));
             }
         }
 
@@ -240,17 +230,19 @@ namespace Drarivan.ImagXpressSdk.Tests
         [InlineData(0, false)]
         public void LineRemovalRemovesLinesAndRepairsCrossedCharacters(short repair, bool strokeKept)
         {
-            int lines = 0;
             Bitmap page = Page(200, 100, g =>
             {
-                g.FillRectangle(Brushes.Black, 10, 20, 160, 2);
-                g.FillRectangle(Brushes.Black, 185, 5, 2, 90);
-                g.FillRectangle(Brushes.Black, 150, 50, 20, 20);
-                g.FillRectangle(Brushes.Black, 60, 15, 3, 12);
+                Fill(g, 0, 10, 20, 160, 2);
+                Fill(g, 0, 185, 5, 2, 90);
+                Fill(g, 0, 150, 50, 20, 20);
+                Fill(g, 0, 60, 15, 3, 12);
             });
-            using (Bitmap result = Run(page, p => { p.DocumentLineRemoval(50, 20, 10.0, 1, repair); lines = p.CountOfLinesFound; }))
+            using (Bitmap result = Run(page, p =>
             {
-                Assert.Equal(2, lines);
+                p.DocumentLineRemoval(50, 20, 10.0, 1, repair);
+                Assert.Equal(2, p.CountOfLinesFound);
+            }))
+            {
                 Assert.False(Black(result, 30, 20) || Black(result, 185, 50));
                 Assert.True(Black(result, 160, 60) && Black(result, 61, 16) && Black(result, 61, 25));
                 Assert.Equal(strokeKept, Black(result, 61, 21));
@@ -265,9 +257,12 @@ namespace Drarivan.ImagXpressSdk.Tests
         [InlineData(true, EnhancementDirection.Vertical, false, true)]
         public void DilateAndErodeWorkInTheirDirection(bool erode, EnhancementDirection direction, bool sides, bool ends)
         {
-            Bitmap page = Page(60, 60, g => g.FillRectangle(Brushes.Black, 20, 20, 10, 10));
             int edge = erode ? 21 : 18;
-            using (Bitmap result = Run(page, p => { if (erode) p.DocumentErode(20, direction); else p.DocumentDilate(20, direction); }))
+            using (Bitmap result = Run(Page(60, 60, g => Fill(g, 0, 20, 20, 10, 10)), p =>
+            {
+                if (erode) p.DocumentErode(20, direction);
+                else p.DocumentDilate(20, direction);
+            }))
             {
                 Assert.Equal(sides, Black(result, edge, 25) != erode);
                 Assert.Equal(ends, Black(result, 25, edge) != erode);
@@ -276,25 +271,25 @@ namespace Drarivan.ImagXpressSdk.Tests
         }
 
         [Theory]
-        [InlineData(0, 0, 0, 0, true, 1)]
-        [InlineData(40, 0, 60, 60, false, 0)]
-        public void BlobRemovalTakesObjectsWithinTheCountsInTheArea(int x, int y, int w, int h, bool smallGone, int found)
+        [InlineData(0, 0, true, 1)]
+        [InlineData(40, 60, false, 0)]
+        public void BlobRemovalTakesObjectsWithinTheCountsInTheArea(int x, int w, bool smallGone, int found)
         {
-            int count = -1;
             Bitmap page = Page(100, 60, g =>
             {
-                g.FillRectangle(Brushes.Black, 5, 5, 10, 10);
-                g.FillRectangle(Brushes.Black, 50, 20, 30, 30);
+                Fill(g, 0, 5, 5, 10, 10);
+                Fill(g, 0, 50, 20, 30, 30);
                 g.DrawRectangle(Pens.Black, 5, 30, 16, 16);
             });
-            using (Bitmap result = Run(page, p => { p.DocumentBlobRemoval(new Rectangle(x, y, w, h), 50, 300, 50); count = p.CountOfObjectsFound; }))
+            using (Bitmap result = Run(page, p =>
             {
-                Assert.Equal(found, count);
+                p.DocumentBlobRemoval(new Rectangle(x, 0, w, w), 50, 300, 50);
+                Assert.Equal(found, p.CountOfObjectsFound);
+            }))
+            {
                 Assert.Equal(smallGone, !Black(result, 10, 10));
                 Assert.True(Black(result, 60, 30) && Black(result, 5, 38));
             }
-            ProcessorException e = Assert.Throws<ProcessorException>(() => Run(Page(20, 20, g => { }), p => p.DocumentBlobRemoval(new Rectangle(50, 50, 10, 10))));
-            Assert.Equal(Result.ErrorInvalidOption, e.Result);
         }
 
         [Theory]
@@ -307,16 +302,18 @@ namespace Drarivan.ImagXpressSdk.Tests
         [InlineData("frame", 0, 5, true, true)]
         public void BlankPageDetectJudgesWhatIsLeft(string kind, int margin, int gapFill, bool ignoreBorder, bool blank)
         {
-            bool detected = !blank;
             Bitmap page = Page(200, 150, g =>
             {
-                if (kind == "specks") foreach (int x in new[] { 20, 90, 170 }) g.FillRectangle(Brushes.Black, x, x / 2, 2, 2);
-                if (kind == "text") for (int i = 0; i < 4; i++) g.FillRectangle(Brushes.Black, 5 + i * 8, 10, 6, 12);
-                if (kind == "dots") for (int i = 0; i < 12; i++) g.FillRectangle(Brushes.Black, 60 + i * 6, 70, 3, 3);
-                if (kind == "frame") g.DrawRectangle(new Pen(Color.Black, 4), 0, 0, 199, 149);
+                if (kind == "specks") foreach (int x in new[] { 20, 90, 170 }) Fill(g, 0, x, x / 2, 2, 2);
+                if (kind == "text") for (int i = 0; i < 4; i++) Fill(g, 0, 5 + i * 8, 10, 6, 12);
+                if (kind == "dots") for (int i = 0; i < 12; i++) Fill(g, 0, 60 + i * 6, 70, 3, 3);
+                if (kind == "frame") using (Pen pen = new Pen(Color.Black, 4)) g.DrawRectangle(pen, 0, 0, 199, 149);
             });
-            Run(page, p => { p.DocumentBlankPageDetect(margin, 10, gapFill, ignoreBorder); detected = p.BlankPageDetected; }).Dispose();
-            Assert.Equal(blank, detected);
+            Run(page, p =>
+            {
+                p.DocumentBlankPageDetect(margin, 10, gapFill, ignoreBorder);
+                Assert.Equal(blank, p.BlankPageDetected);
+            }).Dispose();
         }
     }
 }
