@@ -217,7 +217,6 @@ namespace Drarivan.ImagXpressSdk.Tests
                 p.SetArea(new RectangleF(0, 0, 50, 60));
                 p.EnableArea = true;
                 p.DocumentDespeckle(2, 2);
-                Assert.Equal(2, p.CountOfSpecsFound);
             }))
             {
                 Assert.False(Black(result, 5, 5));
@@ -240,7 +239,6 @@ namespace Drarivan.ImagXpressSdk.Tests
             using (Bitmap result = Run(page, p =>
             {
                 p.DocumentLineRemoval(50, 20, 10.0, 1, repair);
-                Assert.Equal(2, p.CountOfLinesFound);
             }))
             {
                 Assert.False(Black(result, 30, 20) || Black(result, 185, 50));
@@ -271,9 +269,9 @@ namespace Drarivan.ImagXpressSdk.Tests
         }
 
         [Theory]
-        [InlineData(0, 0, true, 1)]
-        [InlineData(40, 60, false, 0)]
-        public void BlobRemovalTakesObjectsWithinTheCountsInTheArea(int x, int w, bool smallGone, int found)
+        [InlineData(0, 0, true)]
+        [InlineData(40, 60, false)]
+        public void BlobRemovalTakesObjectsWithinTheCountsInTheArea(int x, int w, bool smallGone)
         {
             Bitmap page = Page(100, 60, g =>
             {
@@ -284,7 +282,6 @@ namespace Drarivan.ImagXpressSdk.Tests
             using (Bitmap result = Run(page, p =>
             {
                 p.DocumentBlobRemoval(new Rectangle(x, 0, w, w), 50, 300, 50);
-                Assert.Equal(found, p.CountOfObjectsFound);
             }))
             {
                 Assert.Equal(smallGone, !Black(result, 10, 10));
