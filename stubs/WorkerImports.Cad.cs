@@ -51,22 +51,12 @@ namespace Drarivan.ImagXpressSdk
 
         private static StubCad FindCad(IntPtr cadHandle)
         {
-            lock (Sync)
-            {
-                StubCad cad;
-                Cads.TryGetValue(cadHandle, out cad);
-                return cad;
-            }
+            return Find(Cads, cadHandle);
         }
 
         private static IntPtr AddCad(StubCad cad)
         {
-            IntPtr handle = NewHandle();
-            lock (Sync)
-            {
-                Cads.Add(handle, cad);
-            }
-            return handle;
+            return Add(Cads, cad);
         }
 
         private static double UnitInMillimeters(int unit)

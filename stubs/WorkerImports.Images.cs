@@ -186,22 +186,12 @@ namespace Drarivan.ImagXpressSdk
 
         internal static StubImage FindImage(IntPtr image)
         {
-            lock (Sync)
-            {
-                StubImage img;
-                Images.TryGetValue(image, out img);
-                return img;
-            }
+            return Find(Images, image);
         }
 
         internal static IntPtr AddImage(StubImage img)
         {
-            IntPtr handle = NewHandle();
-            lock (Sync)
-            {
-                Images.Add(handle, img);
-            }
-            return handle;
+            return Add(Images, img);
         }
 
         internal static Result IX_FreeImage(IntPtr image)

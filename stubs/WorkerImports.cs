@@ -35,6 +35,32 @@ namespace Drarivan.ImagXpressSdk
         private static readonly Dictionary<IntPtr, StubWorkspace> Workspaces = new Dictionary<IntPtr, StubWorkspace>();
         private static readonly Dictionary<int, StubProcessor> Processors = new Dictionary<int, StubProcessor>();
 
+        /// <summary>
+        /// The entry of a table under a handle, or null.
+        /// </summary>
+        internal static T Find<TKey, T>(Dictionary<TKey, T> table, TKey key) where T : class
+        {
+            lock (Sync)
+            {
+                T item;
+                table.TryGetValue(key, out item);
+                return item;
+            }
+        }
+
+        /// <summary>
+        /// Adds an entry to a table under a new handle.
+        /// </summary>
+        internal static IntPtr Add<T>(Dictionary<IntPtr, T> table, T item)
+        {
+            IntPtr handle = NewHandle();
+            lock (Sync)
+            {
+                table.Add(handle, item);
+            }
+            return handle;
+        }
+
         internal static IntPtr NewHandle()
         {
             lock (Sync)
@@ -209,12 +235,7 @@ namespace Drarivan.ImagXpressSdk
 
         internal static StubWorkspace FindWorkspace(IntPtr worker)
         {
-            lock (Sync)
-            {
-                StubWorkspace ws;
-                Workspaces.TryGetValue(worker, out ws);
-                return ws;
-            }
+            return Find(Workspaces, worker);
         }
 
         /// <summary>
@@ -249,12 +270,21 @@ namespace Drarivan.ImagXpressSdk
             return Trace(ws, Result.Ok, call);
         }
 
+        /// <summary>
+        /// Reads a workspace setting into value, logging the call.
+        /// </summary>
+        private static Result FromWorkspace<T>(IntPtr worker, Func<StubWorkspace, T> read, out T value,
+            [CallerMemberName] string call = "")
+        {
+            T result = default(T);
+            Result status = OnWorkspace(worker, ws => result = read(ws), call);
+            value = result;
+            return status;
+        }
+
         internal static Result IX_GetDebug(IntPtr worker, out bool debug)
         {
-            bool value = false;
-            Result result = OnWorkspace(worker, ws => value = ws.Debug);
-            debug = value;
-            return result;
+            return FromWorkspace(worker, ws => ws.Debug, out debug);
         }
 
         internal static Result IX_SetDebug(IntPtr worker, bool debug)
@@ -295,10 +325,7 @@ namespace Drarivan.ImagXpressSdk
 
         internal static Result IX_GetErrorLevel(IntPtr worker, out DebugErrorLevel level)
         {
-            DebugErrorLevel value = DebugErrorLevel.Production;
-            Result result = OnWorkspace(worker, ws => value = ws.ErrorLevel);
-            level = value;
-            return result;
+            return FromWorkspace(worker, ws => ws.ErrorLevel, out level);
         }
 
         internal static Result IX_SetErrorLevel(IntPtr worker, DebugErrorLevel level)
@@ -308,10 +335,7 @@ namespace Drarivan.ImagXpressSdk
 
         internal static Result IX_GetProgressPercent(IntPtr worker, out int percent)
         {
-            int value = 10;
-            Result result = OnWorkspace(worker, ws => value = ws.ProgressPercent);
-            percent = value;
-            return result;
+            return FromWorkspace(worker, ws => ws.ProgressPercent, out percent);
         }
 
         internal static Result IX_SetProgressPercent(IntPtr worker, int percent)
@@ -365,12 +389,7 @@ namespace Drarivan.ImagXpressSdk
 
         internal static StubProcessor FindProcessor(int processorId)
         {
-            lock (Sync)
-            {
-                StubProcessor proc;
-                Processors.TryGetValue(processorId, out proc);
-                return proc;
-            }
+            return Find(Processors, processorId);
         }
 
         /// <summary>
@@ -385,6 +404,18 @@ namespace Drarivan.ImagXpressSdk
             }
             body(proc);
             return Trace(proc.Workspace, Result.Ok, call);
+        }
+
+        /// <summary>
+        /// Reads a processor setting into value, logging the call.
+        /// </summary>
+        private static Result FromProcessor<T>(int processorId, Func<StubProcessor, T> read, out T value,
+            [CallerMemberName] string call = "")
+        {
+            T result = default(T);
+            Result status = OnProcessor(processorId, p => result = read(p), call);
+            value = result;
+            return status;
         }
 
         internal static Result IX_RegisterProcessorEventDelegate(int processorId, Processor.ProcessorEventsDelegate events)
@@ -404,10 +435,7 @@ namespace Drarivan.ImagXpressSdk
 
         internal static Result IX_GetProcessorProgressPercent(int processorId, out int percent)
         {
-            int value = 10;
-            Result result = OnProcessor(processorId, p => value = p.ProgressPercent);
-            percent = value;
-            return result;
+            return FromProcessor(processorId, p => p.ProgressPercent, out percent);
         }
 
         internal static Result IX_SetProcessorProgressPercent(int processorId, int percent)
@@ -461,10 +489,7 @@ namespace Drarivan.ImagXpressSdk
 
         internal static Result IX_GetIPArea(int processorId, out bool enabled)
         {
-            bool value = false;
-            Result result = OnProcessor(processorId, p => value = p.AreaEnabled);
-            enabled = value;
-            return result;
+            return FromProcessor(processorId, p => p.AreaEnabled, out enabled);
         }
 
         internal static Result IX_RgnAddPoint(int processorId, int x, int y)
@@ -535,10 +560,7 @@ namespace Drarivan.ImagXpressSdk
 
         internal static Result IX_GetRgnEnabled(int processorId, out bool enabled)
         {
-            bool value = false;
-            Result result = OnProcessor(processorId, p => value = p.RegionEnabled);
-            enabled = value;
-            return result;
+            return FromProcessor(processorId, p => p.RegionEnabled, out enabled);
         }
 
         #endregion
