@@ -149,12 +149,7 @@ namespace Drarivan.ImagXpressSdk
 
         private static StubView FindView(IntPtr view)
         {
-            lock (Sync)
-            {
-                StubView v;
-                Views.TryGetValue(view, out v);
-                return v;
-            }
+            return Find(Views, view);
         }
 
         /// <summary>
@@ -162,11 +157,7 @@ namespace Drarivan.ImagXpressSdk
         /// </summary>
         internal static Result IX_CreateView(out IntPtr view, Action repaint)
         {
-            view = NewHandle();
-            lock (Sync)
-            {
-                Views.Add(view, new StubView { Repaint = repaint });
-            }
+            view = Add(Views, new StubView { Repaint = repaint });
             return Result.Ok;
         }
 

@@ -2,44 +2,25 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Drarivan.ImagXpressSdk;
 using Xunit;
 
 namespace Drarivan.ImagXpressSdk.Tests
 {
-    [Collection("Forms")]
     public class MedicalTests
     {
         /// <summary>
-        /// A 12-bit HighGray image, one row of raw values, loaded from a raw file. Until the
-        /// library has the raw loader, the worker's copy of a gray bitmap is given the values.
+        /// A 12-bit HighGray image, one row of raw values, loaded from a raw file.
         /// </summary>
         internal static ImageX HighGray(ImagXpress ix, params int[] raw)
         {
-            MethodInfo load = typeof(ImageX).GetMethod("FromFile", new[] { typeof(ImagXpress), typeof(string), typeof(LoadOptionsRaw) });
-            if (load != null)
-            {
-                string path = Path.GetTempFileName();
-                File.WriteAllBytes(path, raw.SelectMany(v => new[] { (byte)v, (byte)(v >> 8) }).ToArray());
-                LoadOptionsRaw options = new LoadOptionsRaw { Width = raw.Length, Height = 1, Stride = raw.Length * 2,
-                    BitsPerPixel = 12, BytesPerPixel = 2, HighBitIndex = 11, PixelFormat = ImageXPixelFormat.Raw | ImageXPixelFormat.HighGray };
-                try { return (ImageX)load.Invoke(null, new object[] { ix, path, options }); }
-                finally { File.Delete(path); }
-            }
-            ImageX image;
-            using (Bitmap bitmap = new Bitmap(raw.Length, 1))
-                image = ImageX.FromBitmap(ix, bitmap);
-            const BindingFlags any = BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
-            Type stubs = typeof(ImageX).Assembly.GetType("Drarivan.ImagXpressSdk.WorkerImports");
-            object img = stubs.GetMethod("FindImage", any).Invoke(null, new[] { typeof(ImageX).GetField("_imagePointer", any).GetValue(image) });
-            Action<string, object> set = (name, value) => img.GetType().GetField(name, any).SetValue(img, value);
-            set("BitsPerPixel", 16);
-            set("HighBits", 12);
-            set("Raw", raw);
-            set("Pixels", raw.Select(v => Color.FromArgb(v >> 4, v >> 4, v >> 4).ToArgb()).ToArray());
-            return image;
+            string path = Path.GetTempFileName();
+            File.WriteAllBytes(path, raw.SelectMany(v => new[] { (byte)v, (byte)(v >> 8) }).ToArray());
+            LoadOptionsRaw options = new LoadOptionsRaw { Width = raw.Length, Height = 1, Stride = raw.Length * 2,
+                BitsPerPixel = 12, BytesPerPixel = 2, HighBitIndex = 11, PixelFormat = ImageXPixelFormat.Raw | ImageXPixelFormat.HighGray };
+            try { return ImageX.FromFile(ix, path, options); }
+            finally { File.Delete(path); }
         }
 
         /// <summary>The drawn grays of a one-row image shown at zoom 10 (one sample a pixel).</summary>

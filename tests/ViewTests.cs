@@ -9,13 +9,6 @@ using Xunit;
 
 namespace Drarivan.ImagXpressSdk.Tests
 {
-    /// <summary>The view tests run alone: Mono's forms misbehave when two threads show windows.</summary>
-    [CollectionDefinition("Forms", DisableParallelization = true)]
-    public class FormsCollection
-    {
-    }
-
-    [Collection("Forms")]
     public class ViewTests
     {
         private const BindingFlags Hidden = BindingFlags.NonPublic | BindingFlags.Instance;
