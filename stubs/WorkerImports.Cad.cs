@@ -350,14 +350,10 @@ namespace Drarivan.ImagXpressSdk
         /// </summary>
         internal static bool IX_CloseCadData(IntPtr cadHandle)
         {
-            StubCad cad = FindCad(cadHandle);
+            StubCad cad = Take(Cads, cadHandle);
             if (cad == null)
             {
                 return false;
-            }
-            lock (Sync)
-            {
-                Cads.Remove(cadHandle);
             }
             Trace(cad.Workspace, Result.Ok);
             return true;

@@ -196,14 +196,10 @@ namespace Drarivan.ImagXpressSdk
 
         internal static Result IX_FreeImage(IntPtr image)
         {
-            StubImage img = FindImage(image);
+            StubImage img = Take(Images, image);
             if (img == null)
             {
                 return Result.ErrorInvalidHandle;
-            }
-            lock (Sync)
-            {
-                Images.Remove(image);
             }
             return Trace(img.Workspace, Result.Ok);
         }

@@ -163,10 +163,7 @@ namespace Drarivan.ImagXpressSdk
 
         internal static Result IX_DeleteView(IntPtr view)
         {
-            lock (Sync)
-            {
-                return Views.Remove(view) ? Result.Ok : Result.ErrorInvalidHandle;
-            }
+            return Take(Views, view) != null ? Result.Ok : Result.ErrorInvalidHandle;
         }
 
         /// <summary>
@@ -323,18 +320,9 @@ namespace Drarivan.ImagXpressSdk
             Change(view, m => m.Modality.Set(t, count, firstValueMapped, numberOfBits));
         }
 
-        /// <summary>
-        /// Turns the modality table on or off; this records no error, so the table's own outcome
-        /// stays the view's last error.
-        /// </summary>
         internal static void PS_SetMEDModalityLUTEnabled(IntPtr view, bool enabled)
         {
-            StubView v = FindView(view);
-            if (v != null)
-            {
-                v.Medical.Modality.Enabled = enabled;
-                v.Repaint?.Invoke();
-            }
+            EnableTable(view, m => m.Modality, enabled);
         }
 
         internal static void PS_SetMEDValuesOfInterestLUT(IntPtr view, ref object table, int count, int firstValueMapped, int numberOfBits)
@@ -343,15 +331,21 @@ namespace Drarivan.ImagXpressSdk
             Change(view, m => m.ValuesOfInterest.Set(t, count, firstValueMapped, numberOfBits));
         }
 
-        /// <summary>
-        /// Turns the values-of-interest table on or off, recording no error.
-        /// </summary>
         internal static void PS_SetMEDValuesOfInterestLUTEnabled(IntPtr view, bool enabled)
+        {
+            EnableTable(view, m => m.ValuesOfInterest, enabled);
+        }
+
+        /// <summary>
+        /// Turns one of a view's tables on or off; this records no error, so the table's own
+        /// outcome stays the view's last error.
+        /// </summary>
+        private static void EnableTable(IntPtr view, Func<StubMedical, StubLut> table, bool enabled)
         {
             StubView v = FindView(view);
             if (v != null)
             {
-                v.Medical.ValuesOfInterest.Enabled = enabled;
+                table(v.Medical).Enabled = enabled;
                 v.Repaint?.Invoke();
             }
         }

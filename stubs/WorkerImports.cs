@@ -61,6 +61,22 @@ namespace Drarivan.ImagXpressSdk
             return handle;
         }
 
+        /// <summary>
+        /// Removes the entry under a handle from its table and returns it, or null.
+        /// </summary>
+        internal static T Take<TKey, T>(Dictionary<TKey, T> table, TKey key) where T : class
+        {
+            lock (Sync)
+            {
+                T item;
+                if (table.TryGetValue(key, out item))
+                {
+                    table.Remove(key);
+                }
+                return item;
+            }
+        }
+
         internal static IntPtr NewHandle()
         {
             lock (Sync)
@@ -216,14 +232,10 @@ namespace Drarivan.ImagXpressSdk
 
         internal static Result IX_FreeWorkspace(IntPtr worker)
         {
-            StubWorkspace ws;
-            lock (Sync)
+            StubWorkspace ws = Take(Workspaces, worker);
+            if (ws == null)
             {
-                if (!Workspaces.TryGetValue(worker, out ws))
-                {
-                    return Result.ErrorInvalidHandle;
-                }
-                Workspaces.Remove(worker);
+                return Result.ErrorInvalidHandle;
             }
             if (ws.DebugLogFileString != IntPtr.Zero)
             {
@@ -375,14 +387,10 @@ namespace Drarivan.ImagXpressSdk
 
         internal static Result IX_ProcessorDelete(int processorId)
         {
-            StubProcessor proc = FindProcessor(processorId);
+            StubProcessor proc = Take(Processors, processorId);
             if (proc == null)
             {
                 return Result.ErrorInvalidHandle;
-            }
-            lock (Sync)
-            {
-                Processors.Remove(processorId);
             }
             return Trace(proc.Workspace, Result.Ok);
         }
