@@ -247,7 +247,7 @@ namespace Drarivan.ImagXpressSdk
             try
             {
                 result = WorkerImports.IX_CreateImage(workspace.Worker, bd.Width, bd.Height, bitsPerPixel, bd.Stride,
-                    bd.Scan0, palette, out image._imagePointer);
+                    bd.Scan0, palette, new SizeF(bitmap.HorizontalResolution, bitmap.VerticalResolution), out image._imagePointer);
             }
             finally
             {
@@ -260,7 +260,7 @@ namespace Drarivan.ImagXpressSdk
         /// <summary>
         /// A new Bitmap at the image's depth: 1, 4 and 8 bits indexed with its palette (a
         /// high-gray image as 8-bit gray), 24 bits RGB, and 32 bits ARGB for an image with an
-        /// alpha channel.
+        /// alpha channel; at the image's resolution.
         /// </summary>
         public Bitmap ToBitmap()
         {
@@ -277,6 +277,10 @@ namespace Drarivan.ImagXpressSdk
                 : PixelFormat.Format32bppArgb;
 
             Bitmap bitmap = new Bitmap(data.width, data.height, format);
+            if (data.resolution.dimensions.Width > 0 && data.resolution.dimensions.Height > 0)
+            {
+                bitmap.SetResolution(data.resolution.dimensions.Width, data.resolution.dimensions.Height);
+            }
             if (data.bitsPerPixel <= 16)
             {
                 int count;

@@ -56,7 +56,6 @@ namespace Drarivan.ImagXpressSdk
             internal List<StubTag> Tags = new List<StubTag>();
             internal int TagIndex = -1;
             internal List<RedeyeRectangle> Redeyes = new List<RedeyeRectangle>();
-            internal IntPtr CadHandle = IntPtr.Zero;
 
             // Results that the processor's read-only properties report.
             internal double RotationAngle;
@@ -234,10 +233,10 @@ namespace Drarivan.ImagXpressSdk
 
         /// <summary>
         /// Makes an image from bitmap bits, rows top-down: palette indexes at 1, 4 or 8 bits,
-        /// BGR at 24 and BGRA at 32 bits.
+        /// BGR at 24 and BGRA at 32 bits; resolution is in dots per inch.
         /// </summary>
         internal static Result IX_CreateImage(IntPtr worker, int width, int height, int bitsPerPixel, int stride,
-            IntPtr bits, int[] palette, out IntPtr image)
+            IntPtr bits, int[] palette, SizeF resolution, out IntPtr image)
         {
             image = IntPtr.Zero;
             StubWorkspace ws = FindWorkspace(worker);
@@ -255,6 +254,7 @@ namespace Drarivan.ImagXpressSdk
             img.Height = height;
             img.BitsPerPixel = bitsPerPixel;
             img.Pixels = new int[width * height];
+            img.Resolution = resolution;
             byte[] row = new byte[stride];
             for (int y = 0; y < height; y++)
             {
@@ -402,8 +402,9 @@ namespace Drarivan.ImagXpressSdk
         }
 
         /// <summary>
-        /// Ends a load: sends the image status while it is enabled, logs the call, and on success
-        /// hands out the new image's handle.
+        /// Ends a load: on success hands out the new image's handle, then sends the progress, so
+        /// that a handler reads the loaded image; sends the image status while it is enabled and
+        /// logs the call.
         /// </summary>
         internal static Result EndLoad(StubWorkspace ws, ImageEventProc callback, StubImage img, Result result,
             out IntPtr image, [CallerMemberName] string call = "")
@@ -412,8 +413,8 @@ namespace Drarivan.ImagXpressSdk
             if (result == Result.Ok)
             {
                 img.Workspace = ws;
-                LoadProgress(ws, callback, img.Height);
                 image = AddImage(img);
+                LoadProgress(ws, callback, img.Height);
             }
             if (ws.ImageStatusEnabled && callback != null)
             {
@@ -500,6 +501,13 @@ namespace Drarivan.ImagXpressSdk
                         : format == ImageFormat.Tiff.Guid ? ImageXFormat.Tiff
                         : format == ImageFormat.Bmp.Guid ? ImageXFormat.Bmp
                         : ImageXFormat.Unknown;
+                    long bmpCompression = img.Format == ImageXFormat.Bmp && bytes.Length >= 34 && ReadInt(bytes, 14, 4, false) > 12
+                        ? ReadInt(bytes, 30, 4, false) : 0;
+                    img.Compression = img.Format == ImageXFormat.Png ? Compression.Deflate
+                        : img.Format == ImageXFormat.Jpeg ? Compression.Jpeg
+                        : img.Format == ImageXFormat.Gif ? Compression.Lzw
+                        : img.Format == ImageXFormat.Bmp ? (bmpCompression == 1 || bmpCompression == 2 ? Compression.Rle : Compression.NoCompression)
+                        : Compression.Unknown;
                     img.Resolution = new SizeF(bitmap.HorizontalResolution, bitmap.VerticalResolution);
                 }
             }
@@ -819,6 +827,15 @@ namespace Drarivan.ImagXpressSdk
             }
             img.Tags = tags;
             img.Format = ImageXFormat.Tiff;
+            int compression = TagValue(tags, 259, 1);
+            img.Compression = compression == 1 ? Compression.NoCompression : compression == 3 ? Compression.Group3
+                : compression == 4 ? Compression.Group4 : compression == 5 ? Compression.Lzw
+                : compression == 7 ? Compression.Jpeg : compression == 8 ? Compression.Deflate
+                : compression == 32773 ? Compression.PackBits : Compression.Unknown;
+            // The resolution tags, per centimetre when the unit tag says 3, are described per inch.
+            float perInch = TagValue(tags, 296, 2) == 3 ? 2.54f : 1f;
+            img.Resolution = new SizeF(TagRational(tags, 282, img.Resolution.Width, perInch),
+                TagRational(tags, 283, img.Resolution.Height, perInch));
             int bits = TagValue(tags, 258, 1);
             if (TagValue(tags, 262, 1) <= 1 && TagValue(tags, 277, 1) == 1 && bits <= 8 && img.BitsPerPixel > 8)
             {
@@ -846,6 +863,17 @@ namespace Drarivan.ImagXpressSdk
             StubTag tag = tags.Find(t => t.Number == number);
             Array values = tag == null ? null : tag.Data as Array;
             return values == null || values.Length == 0 ? fallback : Convert.ToInt32(values.GetValue(0));
+        }
+
+        /// <summary>
+        /// The first value of a rational tag times scale, or fallback when the image has no such
+        /// tag or its denominator is zero.
+        /// </summary>
+        private static float TagRational(List<StubTag> tags, int number, float fallback, float scale)
+        {
+            StubTag tag = tags.Find(t => t.Number == number);
+            uint[] values = tag == null ? null : tag.Data as uint[];
+            return values == null || values.Length < 2 || values[1] == 0 ? fallback : (float)values[0] / values[1] * scale;
         }
 
         /// <summary>

@@ -31,8 +31,8 @@ namespace Drarivan.ImagXpressSdk.Tests
             return path;
         }
 
-        /// <summary>An uncompressed 8-bit gray (BlackIsZero) TIFF; offsets: each page's IFD.</summary>
-        private string Tiff(int width, int orientation, out int[] offsets, params byte[][] pages)
+        /// <summary>An uncompressed 8-bit gray (BlackIsZero) TIFF at 150 x 300 per unit (296); offsets: each page's IFD.</summary>
+        private string Tiff(int width, int orientation, int unit, out int[] offsets, params byte[][] pages)
         {
             MemoryStream ms = new MemoryStream();
             BinaryWriter w = new BinaryWriter(ms);
@@ -44,13 +44,16 @@ namespace Drarivan.ImagXpressSdk.Tests
                 int data = (int)ms.Position;
                 w.Write(pages[p]);
                 if (ms.Position % 2 == 1) w.Write((byte)0);
+                int resolution = (int)ms.Position;
+                w.Write(150); w.Write(1); w.Write(300); w.Write(1);
                 offsets[p] = (int)ms.Position;
                 ms.Position = link;
                 w.Write(offsets[p]);
                 ms.Position = offsets[p];
                 int height = pages[p].Length / width;
                 int[] e = { 256, 3, width, 257, 3, height, 258, 3, 8, 259, 3, 1, 262, 3, 1, 273, 4, data,
-                    274, 3, orientation, 277, 3, 1, 278, 3, height, 279, 4, pages[p].Length };
+                    274, 3, orientation, 277, 3, 1, 278, 3, height, 279, 4, pages[p].Length,
+                    282, 5, resolution, 283, 5, resolution + 8, 296, 3, unit };
                 w.Write((short)(e.Length / 3));
                 for (int i = 0; i < e.Length; i += 3)
                 {
@@ -82,7 +85,8 @@ namespace Drarivan.ImagXpressSdk.Tests
 
         private static string Describe(ImageX i)
         {
-            return String.Join(" ", i.ImageXData.Width, i.ImageXData.Height, i.ImageXData.BitsPerPixel, i.ImageXData.Format);
+            return String.Join(" ", i.ImageXData.Width, i.ImageXData.Height, i.ImageXData.BitsPerPixel, i.ImageXData.Format,
+                i.ImageXData.Compression);
         }
 
         [Fact]
@@ -93,19 +97,34 @@ namespace Drarivan.ImagXpressSdk.Tests
             {
                 source.SetPixel(1, 2, Color.FromArgb(200, 10, 60));
                 string png = Path.Combine(_dir, "a.png"), jpg = Path.Combine(_dir, "a.jpg");
+                string bmp = Path.Combine(_dir, "a.bmp"), gif = Path.Combine(_dir, "a.gif");
                 source.Save(png, ImageFormat.Png);
                 source.Save(jpg, ImageFormat.Jpeg);
+                source.Save(bmp, ImageFormat.Bmp);
+                source.Save(gif, ImageFormat.Gif);
                 int[] offsets;
-                string tif = Tiff(2, 1, out offsets, new byte[] { 0, 64, 128, 255 }, new byte[] { 9, 9 });
+                string tif = Tiff(2, 1, 2, out offsets, new byte[] { 0, 64, 128, 255 }, new byte[] { 9, 9 });
+                string cm = Tiff(2, 1, 3, out offsets, new byte[] { 0, 64, 128, 255 });
 
                 ImageX p = ImageX.FromFile(ix, png), j = ImageX.FromFile(ix, jpg), t = ImageX.FromFile(ix, tif);
-                Assert.Equal("5 3 24 Png", Describe(p));
+                Assert.Equal("5 3 24 Png Deflate", Describe(p));
                 Assert.Equal(Color.FromArgb(200, 10, 60).ToArgb(), Pixels(p)[11]);
                 Assert.Equal(PhotometricInterpretation.None, p.ImageXData.PhotometricInterpretation);
-                Assert.Equal("5 3 24 Jpeg", Describe(j));
-                Assert.Equal("2 2 8 Tiff", Describe(t));
+                Assert.Equal("5 3 24 Jpeg Jpeg", Describe(j));
+                Assert.Equal(Compression.NoCompression, ImageX.FromFile(ix, bmp).ImageXData.Compression);
+                Assert.Equal(Compression.Lzw, ImageX.FromFile(ix, gif).ImageXData.Compression);
+                Assert.Equal("2 2 8 Tiff NoCompression", Describe(t));
                 Assert.Equal(PhotometricInterpretation.BlackIsZero, t.ImageXData.PhotometricInterpretation);
                 Assert.Equal(Grays(0, 64, 128, 255), Pixels(t));
+                Assert.Equal(new SizeF(150, 300), t.ImageXData.Resolution.Dimensions);
+                using (Bitmap b = t.ToBitmap())
+                {
+                    Assert.Equal(new SizeF(150, 300), new SizeF(b.HorizontalResolution, b.VerticalResolution));
+                }
+                Resolution perCentimetre = ImageX.FromFile(ix, cm).ImageXData.Resolution;
+                Assert.Equal(GraphicsUnit.Inch, perCentimetre.Units);
+                Assert.Equal(381f, perCentimetre.Dimensions.Width, 2);
+                Assert.Equal(762f, perCentimetre.Dimensions.Height, 2);
 
                 ix.Dispose();
                 Assert.Throws<ImageXException>(() => t.ToBitmap());
@@ -120,9 +139,11 @@ namespace Drarivan.ImagXpressSdk.Tests
             {
                 source.SetPixel(0, 0, Color.FromArgb(128, 10, 20, 30));
                 source.SetPixel(2, 1, Color.FromArgb(255, 250, 0, 5));
+                source.SetResolution(200, 100);
                 using (ImageX image = ImageX.FromBitmap(ix, source))
                 {
                     Assert.Equal(32, image.ImageXData.BitsPerPixel);
+                    Assert.Equal(new SizeF(200, 100), image.ImageXData.Resolution.Dimensions);
                     Assert.Equal(Enumerable.Range(0, 6).Select(i => source.GetPixel(i % 3, i / 3).ToArgb()), Pixels(image));
                 }
             }
@@ -138,7 +159,7 @@ namespace Drarivan.ImagXpressSdk.Tests
         public void TiffOptionsPickThePageByItsOffsetAndTurnIt(int orientation, bool second, bool honor, int width, int[] expected)
         {
             int[] offsets;
-            string tif = Tiff(3, orientation, out offsets, new byte[] { 9, 9, 9 }, new byte[] { 1, 2, 3, 4, 5, 6 });
+            string tif = Tiff(3, orientation, 2, out offsets, new byte[] { 9, 9, 9 }, new byte[] { 1, 2, 3, 4, 5, 6 });
             LoadOptionsTiff options = new LoadOptionsTiff { IFDOffset = second ? offsets[1] : 0, HonorOrientationTag = honor };
             using (ImagXpress ix = new ImagXpress())
             using (ImageX image = ImageX.FromFile(ix, tif, options))
@@ -196,11 +217,15 @@ namespace Drarivan.ImagXpressSdk.Tests
                 List<int> percents = new List<int>();
                 List<ImageStatusEventArgs> statuses = new List<ImageStatusEventArgs>();
                 ix.ProgressPercent = 25;
+                List<int> widths = new List<int>();
                 ix.ProgressEvent += (s, e) => percents.Add(e.IsComplete ? -e.PercentDone : e.PercentDone);
+                ix.ProgressEvent += (s, e) => widths.Add(e.Image.ImageXData.Width);
                 ix.ImageStatusEvent += (s, e) => statuses.Add(e);
 
                 ImageX image = ImageX.FromFile(ix, png);
                 Assert.Equal(new[] { 25, 50, 75, -100 }, percents);
+                Assert.Equal(new[] { 4, 4, 4, 4 }, widths);
+                Assert.Equal(4, image.ImageXData.Width);
                 Assert.Same(image, statuses.Single().Image);
                 Assert.Equal(ImageStatus.Completed, statuses[0].Status);
 
@@ -232,7 +257,7 @@ namespace Drarivan.ImagXpressSdk.Tests
             int[] offsets;
             string file = Path.Combine(_dir, name);
             if (name != "none.png") Write(name, new byte[] { 1, 2, 3, 4, 5, 6, 7, 8, 9 });
-            if (name == "two.tif") file = Tiff(1, 1, out offsets, new byte[] { 1 }, new byte[] { 2 });
+            if (name == "two.tif") file = Tiff(1, 1, 2, out offsets, new byte[] { 1 }, new byte[] { 2 });
             LoadOptionsRaw raw = new LoadOptionsRaw { Width = 3, Height = 4, Stride = 3, BitsPerPixel = 8, BytesPerPixel = 1, PixelFormat = Raw | Gray };
             using (ImagXpress ix = new ImagXpress())
             {
