@@ -75,7 +75,8 @@ namespace Drarivan.ImagXpressSdk
         #region Properties
 
         /// <summary>
-        /// The image the view shows. Showing one fills the view's medical window from it.
+        /// The image the view shows. Showing one fills the view's medical window from it, and
+        /// Medical then holds the settings the view draws with.
         /// </summary>
         [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public ImageX Image
@@ -89,6 +90,7 @@ namespace Drarivan.ImagXpressSdk
                     ErrorHandler.HandleError(this, result);
                 }
                 _image = value;
+                _medical.Refresh();
                 UpdateZoom();
                 Invalidate();
             }
@@ -231,8 +233,9 @@ namespace Drarivan.ImagXpressSdk
         }
 
         /// <summary>
-        /// Sets the zoom of a fit mode from the control's whole area (a scroll bar's room is given
-        /// up only when the fitted image needs it), and the scrolled size.
+        /// Sets the zoom of a fit mode from the control's whole client area, whatever scroll bars
+        /// show (a scroll bar's room is given up only when the fitted image needs it), and the
+        /// scrolled size.
         /// </summary>
         private void UpdateZoom()
         {
@@ -242,8 +245,10 @@ namespace Drarivan.ImagXpressSdk
                 AutoScrollMinSize = Size.Empty;
                 return;
             }
-            int width = ClientSize.Width + (VScroll ? SystemInformation.VerticalScrollBarWidth : 0);
-            int height = ClientSize.Height + (HScroll ? SystemInformation.HorizontalScrollBarHeight : 0);
+            Size border = BorderStyle == BorderStyle.Fixed3D ? SystemInformation.Border3DSize
+                : BorderStyle == BorderStyle.FixedSingle ? SystemInformation.BorderSize : Size.Empty;
+            int width = Width - 2 * border.Width;
+            int height = Height - 2 * border.Height;
             switch (_autoResize)
             {
                 case AutoResizeType.BestFit:

@@ -80,6 +80,19 @@ namespace Drarivan.ImagXpressSdk
 			}
 		}
 
+		/// <summary>
+		/// Reads the view's settings into the cache, as the getters do; the view fills them from
+		/// an image it shows.
+		/// </summary>
+		internal void Refresh()
+		{
+			_data.photometricInterpretation = PhotometricInterpretation;
+			_data.rescaleIntercept = RescaleIntercept;
+			_data.rescaleSlope = RescaleSlope;
+			_data.windowCenter = WindowCenter;
+			_data.windowWidth = WindowWidth;
+		}
+
 		#endregion
 
 		#region public methods

@@ -46,6 +46,11 @@ namespace Drarivan.ImagXpressSdk.Tests
                     Assert.Equal(2000.0, view.Medical.WindowCenter);
                     Assert.Equal(2000.0, view.Medical.WindowWidth);
                     Assert.Equal(new[] { 0, 64, 128, 255 }, Drawn(view, 4));
+                    // The view's Medical applied to the image gives what the view draws.
+                    ImageX copy = HighGray(ix, 1000, 1500, 2000, 3000);
+                    using (Processor processor = new Processor(ix, copy))
+                        processor.ApplyGrayscaleTransform(view.Medical);
+                    Assert.Equal(new[] { 0, 64, 128, 255 }, Grays(copy));
 
                     Application.DoEvents();
                     int paints = 0;

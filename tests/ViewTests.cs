@@ -105,7 +105,10 @@ namespace Drarivan.ImagXpressSdk.Tests
                 });
         }
 
-        /// <summary>40 x 40 in 200 x 100: fitted to the width it needs a scroll bar's room.</summary>
+        /// <summary>
+        /// 30 x 60 in 240 x 100, after Fit To Width has shown scroll bars, then in 200 x 100: fitted
+        /// to the width it needs a scroll bar's room, whichever mode or size came before.
+        /// </summary>
         [Theory]
         [InlineData("Best Fit", AutoResizeType.BestFit, false)]
         [InlineData("Fit To Width", AutoResizeType.FitWidth, true)]
@@ -113,12 +116,16 @@ namespace Drarivan.ImagXpressSdk.Tests
         public void FitItemsSetZoomFromTheControlUntilAPercentIsChosen(string text, AutoResizeType mode, bool scrollBar)
         {
             using (ImagXpress ix = new ImagXpress())
-                Run(Checks(ix, 40, 40), view =>
+                Run(Checks(ix, 30, 60), view =>
                 {
                     Pop(view);
+                    Item(view, "Fit To Width").PerformClick();
+                    view.FindForm().ClientSize = new Size(240, 100);
                     Item(view, text).PerformClick();
                     Assert.Equal(mode, view.AutoResize);
-                    Assert.Equal(scrollBar ? (200.0 - SystemInformation.VerticalScrollBarWidth) / 40 : 2.5, view.ZoomFactor, 6);
+                    Assert.Equal(scrollBar ? (240.0 - SystemInformation.VerticalScrollBarWidth) / 30 : 100.0 / 60, view.ZoomFactor, 6);
+                    view.FindForm().ClientSize = new Size(200, 100);
+                    Assert.Equal(scrollBar ? (200.0 - SystemInformation.VerticalScrollBarWidth) / 30 : 100.0 / 60, view.ZoomFactor, 6);
                     Assert.Equal(text, Checked(view));
                     Item(view, "50%").PerformClick();
                     Assert.True(view.AutoResize == AutoResizeType.CropImage && view.ZoomFactor == 0.5);
