@@ -35,10 +35,11 @@ namespace Drarivan.ImagXpressSdk
 
         /// <summary>
         /// Each pixel's channels (red, green, blue in turn) reduced from its (2r+1)x(2r+1)
-        /// neighbourhood, rows top-down with the centre in the middle, edges clamped. The
-        /// reduction's value is clamped to 0..255; the alpha byte is the pixel's own.
+        /// neighbourhood, rows top-down with the centre in the middle, edges clamped (with inside,
+        /// a neighbour off the image is -1 instead). The reduction's value is clamped to 0..255;
+        /// the alpha byte is the pixel's own.
         /// </summary>
-        private static int[] Neighbourhood(StubImage img, int radius, Func<int[], int> reduce)
+        private static int[] Neighbourhood(StubImage img, int radius, Func<int[], int> reduce, bool inside = false)
         {
             int side = 2 * radius + 1;
             int[] values = new int[side * side];
@@ -52,7 +53,8 @@ namespace Drarivan.ImagXpressSdk
                     {
                         for (int dy = -radius, k = 0; dy <= radius; dy++)
                             for (int dx = -radius; dx <= radius; dx++)
-                                values[k++] = (At(img, x + dx, y + dy) >> shift) & 0xFF;
+                                values[k++] = inside && (x + dx < 0 || y + dy < 0 || x + dx >= img.Width || y + dy >= img.Height)
+                                    ? -1 : (At(img, x + dx, y + dy) >> shift) & 0xFF;
                         pixel |= Clamp(reduce(values)) << shift;
                     }
                     result[y * img.Width + x] = pixel;
@@ -162,22 +164,24 @@ namespace Drarivan.ImagXpressSdk
 
         /// <summary>
         /// Removes isolated specks: a channel that differs by more than 48 from every one of its
-        /// eight neighbours takes their median.
+        /// neighbours in the image (eight, fewer on the edges) takes their median.
         /// </summary>
         internal static Result IX_Despeckle(IntPtr image, int processorId)
         {
             return Filter(image, processorId, img => Neighbourhood(img, 1, v =>
             {
+                int[] others = new int[8];
+                int n = 0;
                 for (int i = 0; i < 9; i++)
                 {
-                    if (i != 4 && Math.Abs(v[i] - v[4]) <= 48) return v[4];
+                    if (i == 4 || v[i] < 0) continue;
+                    if (Math.Abs(v[i] - v[4]) <= 48) return v[4];
+                    others[n++] = v[i];
                 }
-                int[] others = new int[8];
-                Array.Copy(v, 0, others, 0, 4);
-                Array.Copy(v, 5, others, 4, 4);
-                Array.Sort(others);
-                return (others[3] + others[4] + 1) / 2;
-            }));
+                if (n == 0) return v[4];
+                Array.Sort(others, 0, n);
+                return (others[(n - 1) / 2] + others[n / 2] + 1) / 2;
+            }, true));
         }
 
         /// <summary>

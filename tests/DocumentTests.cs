@@ -137,12 +137,16 @@ namespace Drarivan.ImagXpressSdk.Tests
             {
                 Fill(g, 220, 0, 0, 120, 60);
                 for (int i = 0; i < 3; i++) Fill(g, 40, 10 + i * 35, 20, 20, 12);
+                // More specks than objects: AutoBinarize blurs.
+                for (int i = 0; i < 4; i++) Fill(g, 40, 5 + i * 35, 50, 1, 1);
             });
             using (Bitmap result = Run(page, p =>
             {
                 p.AutoBinarize();
                 Assert.Equal(BinarizeMode.LowThreshold, p.BinarizeMode);
-                Assert.InRange(p.BinarizeLowThreshold, 41, 220);
+                // The middle of the tied thresholds 41 to 220.
+                Assert.Equal(130, p.BinarizeLowThreshold);
+                Assert.Equal(BinarizeBlur.GaussianBlur, p.BinarizeBlur);
                 Assert.Equal(3, p.CountOfObjectsFound);
                 Assert.True(p.ImageWasModified);
                 p.Binarize(BinarizeMode.LowThreshold, 30, 255, 0, 1, 0, 0, BinarizeBlur.NoBlur);
@@ -151,7 +155,8 @@ namespace Drarivan.ImagXpressSdk.Tests
             }))
             {
                 Assert.Equal(PixelFormat.Format1bppIndexed, result.PixelFormat);
-                Assert.True(Black(result, 20, 25) && !Black(result, 5, 5));
+                Assert.True(Black(result, 20, 25) && !Black(result, 5, 5) && !Black(result, 5, 50));
+                Assert.True(Black(result, 10, 20) && Black(result, 29, 31));
             }
         }
 
@@ -235,6 +240,8 @@ namespace Drarivan.ImagXpressSdk.Tests
                 Fill(g, 0, 185, 5, 2, 90);
                 Fill(g, 0, 150, 50, 20, 20);
                 Fill(g, 0, 60, 15, 3, 12);
+                // A thick crossing line, past which the line runs on for less than MinLength.
+                Fill(g, 0, 140, 5, 2, 80);
             });
             using (Bitmap result = Run(page, p =>
             {
@@ -242,6 +249,7 @@ namespace Drarivan.ImagXpressSdk.Tests
             }))
             {
                 Assert.False(Black(result, 30, 20) || Black(result, 185, 50));
+                Assert.False(Black(result, 165, 20) || Black(result, 140, 20) || Black(result, 140, 35));
                 Assert.True(Black(result, 160, 60) && Black(result, 61, 16) && Black(result, 61, 25));
                 Assert.Equal(strokeKept, Black(result, 61, 21));
             }

@@ -15,11 +15,12 @@ namespace Drarivan.ImagXpressSdk.Tests
             return bitmap;
         }
 
-        // White 7x7, one black pixel at (3, 3).
+        // White 7x7, black pixels at (3, 3) and in the corner (6, 6).
         private static Bitmap Speck()
         {
             Bitmap bitmap = Filled(7, 7, 255);
             bitmap.SetPixel(3, 3, Color.Black);
+            bitmap.SetPixel(6, 6, Color.Black);
             return bitmap;
         }
 
@@ -87,6 +88,7 @@ namespace Drarivan.ImagXpressSdk.Tests
                 Assert.Equal(around, R(output, 3, 3));
                 Assert.Equal(around, R(output, 2, 2));
                 Assert.Equal(255, R(output, 1, 3));
+                Assert.Equal(around, R(output, 6, 6));
             }
         }
 
