@@ -509,6 +509,11 @@ namespace Drarivan.ImagXpressSdk
                         : img.Format == ImageXFormat.Bmp ? (bmpCompression == 1 || bmpCompression == 2 ? Compression.Rle : Compression.NoCompression)
                         : Compression.Unknown;
                     img.Resolution = new SizeF(bitmap.HorizontalResolution, bitmap.VerticalResolution);
+                    if (img.Format == ImageXFormat.Bmp && bytes.Length >= 46 && ReadInt(bytes, 14, 4, false) >= 40)
+                    {
+                        // The header's pixels per metre, which libgdiplus does not report.
+                        img.Resolution = new SizeF(ReadInt(bytes, 38, 4, false) * 0.0254f, ReadInt(bytes, 42, 4, false) * 0.0254f);
+                    }
                 }
             }
             catch (Exception e) when (e is ArgumentException || e is ExternalException)

@@ -111,7 +111,9 @@ namespace Drarivan.ImagXpressSdk.Tests
                 Assert.Equal(Color.FromArgb(200, 10, 60).ToArgb(), Pixels(p)[11]);
                 Assert.Equal(PhotometricInterpretation.None, p.ImageXData.PhotometricInterpretation);
                 Assert.Equal("5 3 24 Jpeg Jpeg", Describe(j));
-                Assert.Equal(Compression.NoCompression, ImageX.FromFile(ix, bmp).ImageXData.Compression);
+                ImageXData bmpData = ImageX.FromFile(ix, bmp).ImageXData;
+                Assert.Equal(Compression.NoCompression, bmpData.Compression);
+                Assert.Equal(96f, bmpData.Resolution.Dimensions.Width, 0);
                 Assert.Equal(Compression.Lzw, ImageX.FromFile(ix, gif).ImageXData.Compression);
                 Assert.Equal("2 2 8 Tiff NoCompression", Describe(t));
                 Assert.Equal(PhotometricInterpretation.BlackIsZero, t.ImageXData.PhotometricInterpretation);
