@@ -501,17 +501,18 @@ namespace Drarivan.ImagXpressSdk
                         : format == ImageFormat.Tiff.Guid ? ImageXFormat.Tiff
                         : format == ImageFormat.Bmp.Guid ? ImageXFormat.Bmp
                         : ImageXFormat.Unknown;
-                    long bmpCompression = img.Format == ImageXFormat.Bmp && bytes.Length >= 34 && ReadInt(bytes, 14, 4, false) > 12
-                        ? ReadInt(bytes, 30, 4, false) : 0;
                     img.Compression = img.Format == ImageXFormat.Png ? Compression.Deflate
                         : img.Format == ImageXFormat.Jpeg ? Compression.Jpeg
                         : img.Format == ImageXFormat.Gif ? Compression.Lzw
-                        : img.Format == ImageXFormat.Bmp ? (bmpCompression == 1 || bmpCompression == 2 ? Compression.Rle : Compression.NoCompression)
+                        : img.Format == ImageXFormat.Bmp ? Compression.NoCompression
                         : Compression.Unknown;
                     img.Resolution = new SizeF(bitmap.HorizontalResolution, bitmap.VerticalResolution);
                     if (img.Format == ImageXFormat.Bmp && bytes.Length >= 46 && ReadInt(bytes, 14, 4, false) >= 40)
                     {
-                        // The header's pixels per metre, which libgdiplus does not report.
+                        // The info header's compression (1 and 2 run-length) and pixels per metre,
+                        // which libgdiplus does not report.
+                        long compression = ReadInt(bytes, 30, 4, false);
+                        img.Compression = compression == 1 || compression == 2 ? Compression.Rle : Compression.NoCompression;
                         img.Resolution = new SizeF(ReadInt(bytes, 38, 4, false) * 0.0254f, ReadInt(bytes, 42, 4, false) * 0.0254f);
                     }
                 }
