@@ -474,8 +474,20 @@ namespace Drarivan.ImagXpressSdk
         {
             get
             {
+                // A detached instance reports the default of 10 without calling the worker.
                 int percent = 10;
-                WorkerImports.IX_GetProgressPercent(_worker, out percent);
+
+                if (IsAttached)
+                {
+                    Result res = Result.Ok;
+
+                    if ((res = WorkerImports.IX_GetProgressPercent(_worker, out percent)) != Result.Ok)
+                    {
+                        ErrorHandler.HandleError(
+                            this, res);
+                    }
+                }
+                GC.KeepAlive(this);
 
                 return percent;
             }
@@ -493,7 +505,17 @@ namespace Drarivan.ImagXpressSdk
                         this, Result.ErrorInvalidOption, errorText, ex);
                 }
 
-                WorkerImports.IX_SetProgressPercent(_worker, percent);
+                if (IsAttached)
+                {
+                    Result res = Result.Ok;
+
+                    if ((res = WorkerImports.IX_SetProgressPercent(_worker, percent)) != Result.Ok)
+                    {
+                        ErrorHandler.HandleError(
+                            this, res);
+                    }
+                }
+                GC.KeepAlive(this);
             }
         }
 

@@ -2346,8 +2346,12 @@ namespace Drarivan.ImagXpressSdk
             if (region != null)
             {
                 // Copies the caller's path, so later changes to the argument do not affect the
-                // stored region and this object owns _region.
+                // stored region and this object owns _region. The path it replaces is disposed
+                // after the copy, since region may be that path when InitialUpdateProperties replays it.
+                GraphicsPath replaced = _region;
                 _region = new GraphicsPath(region.PathPoints, region.PathTypes);
+                if (replaced != null)
+                    replaced.Dispose();
                 // Closing and flattening turns curves into line segments, so the library receives
                 // only vertices.
                 _region.CloseFigure();
@@ -2370,6 +2374,8 @@ namespace Drarivan.ImagXpressSdk
             else
             {
                 // A null argument clears the region both here and in the library.
+                if (_region != null)
+                    _region.Dispose();
                 _region = region;
                 _bRgnEnabled = false;
                 WorkerImports.IX_RgnDelete(ProcessorId);
