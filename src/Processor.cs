@@ -2347,7 +2347,8 @@ namespace Drarivan.ImagXpressSdk
             {
                 // Copies the caller's path, so later changes to the argument do not affect the
                 // stored region and this object owns _region. The path it replaces is disposed
-                // after the copy, since region may be that path when InitialUpdateProperties replays it.
+                // after the copy, since region may be that path when InitialUpdateProperties
+                // replays it.
                 GraphicsPath replaced = _region;
                 _region = new GraphicsPath(region.PathPoints, region.PathTypes);
                 if (replaced != null)
