@@ -466,29 +466,29 @@ namespace Drarivan.ImagXpressSdk
                 switch (percent)
                 {
                     case 25:
-                        imgView.ZoomFactor = (float)(.25);
+                        imgView.ZoomFactor = .25;
                         break;
                     case 50:
-                        imgView.ZoomFactor = (float)(.50);
+                        imgView.ZoomFactor = .50;
                         break;
                     case 100:
-                        imgView.ZoomFactor = (float)(1);
+                        imgView.ZoomFactor = 1;
                         break;
                     case 200:
-                        imgView.ZoomFactor = (float)(2);
+                        imgView.ZoomFactor = 2;
                         break;
                     case 300:
-                        imgView.ZoomFactor = (float)(3);
+                        imgView.ZoomFactor = 3;
                         break;
                     case 400:
-                        imgView.ZoomFactor = (float)(4);
+                        imgView.ZoomFactor = 4;
                         break;
                     case 500:
-                        imgView.ZoomFactor = (float)(5);
+                        imgView.ZoomFactor = 5;
                         break;
                     default:
                         // Any other percent maps linearly, so 150 gives 1.5 and 75 gives 0.75.
-                        imgView.ZoomFactor = (float)(percent / 100.0);
+                        imgView.ZoomFactor = percent / 100.0;
                         break;
                 }
             }

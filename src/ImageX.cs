@@ -1058,7 +1058,7 @@ namespace Drarivan.ImagXpressSdk
             if (data != null)
             {
                 // The length becomes the ASCII byte count, one byte per character.
-                DataFieldString = (string)data;
+                DataFieldString = data;
                 _dataSetLength = (uint)_dataField.Length;
             }
             else
