@@ -493,13 +493,11 @@ namespace Drarivan.ImagXpressSdk
             }
             set
             {
-                int percent = value;
-
                 // The accepted range is 1 to 100 inclusive, so 0 and 101 are both out of range.
-                if (percent < 1 || percent > 100)
+                if (value < 1 || value > 100)
                 {
                     string errorText = string.Format(CultureInfo.CurrentUICulture,
-                          "Invalid percent: {0}, range is 1 to 100", percent);
+                          "Invalid percent: {0}, range is 1 to 100", value);
                     ArgumentOutOfRangeException ex = new ArgumentOutOfRangeException(errorText);
                     ErrorHandler.HandleError(
                         this, Result.ErrorInvalidOption, errorText, ex);
@@ -509,7 +507,7 @@ namespace Drarivan.ImagXpressSdk
                 {
                     Result res = Result.Ok;
 
-                    if ((res = WorkerImports.IX_SetProgressPercent(_worker, percent)) != Result.Ok)
+                    if ((res = WorkerImports.IX_SetProgressPercent(_worker, value)) != Result.Ok)
                     {
                         ErrorHandler.HandleError(
                             this, res);
