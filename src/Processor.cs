@@ -1002,12 +1002,10 @@ namespace Drarivan.ImagXpressSdk
 			ref total)) != Result.Ok)
 				ErrorHandler.HandleError(this, _error);  
 
-			// The unsigned 32-bit count is widened before conversion, so the result ranges from 0
-			// to 4294967295 and is never negative.
-			UInt64 utotal = (UInt64)(total & 0xFFFFFFFF);
-
+			// The unsigned 32-bit count widens to Int64, so the result ranges from 0 to 4294967295
+			// and is never negative.
 			System.GC.KeepAlive(this);
-			return (Int64)utotal;
+			return total;
 		}
 
 		
@@ -1025,9 +1023,8 @@ namespace Drarivan.ImagXpressSdk
 				
 			// Same widening as ColorCount: a 32-bit unsigned total returned as a non-negative
 			// Int64.
-			UInt64 utotal = ((UInt64)(total & 0xFFFFFFFF));
 			System.GC.KeepAlive(this);
-			return (Int64) utotal;
+			return total;
 		}
 
 		
@@ -1415,8 +1412,7 @@ namespace Drarivan.ImagXpressSdk
         {
             SafetyChecks();
             // Same as Deskew(DeskewType.Normal).
-            DeskewType deskewType = DeskewType.Normal;
-            if ((_error = WorkerImports.IX_Deskew(_image._imagePointer, ProcessorId, deskewType)) != Result.Ok)
+            if ((_error = WorkerImports.IX_Deskew(_image._imagePointer, ProcessorId, DeskewType.Normal)) != Result.Ok)
                 ErrorHandler.HandleError(this, _error);
             System.GC.KeepAlive(this);
         }
@@ -2359,14 +2355,11 @@ namespace Drarivan.ImagXpressSdk
                 _region.Flatten();
 
                 PointF[] points = _region.PathPoints;
-                Point point = new Point();
-                foreach (PointF pointdd in points)
+                foreach (PointF pathPoint in points)
                 {
                     // Coordinates are truncated toward zero. Example: 12.9 becomes 12, and -0.5
                     // becomes 0.
-                    point.X= (int)pointdd.X;
-                    point.Y = (int)pointdd.Y;
-                    WorkerImports.IX_RgnAddPoint(ProcessorId, point.X, point.Y);
+                    WorkerImports.IX_RgnAddPoint(ProcessorId, (int)pathPoint.X, (int)pathPoint.Y);
                 }
                 _bRgnEnabled = true;
                 // The region is built only after every point has been added.
@@ -2899,25 +2892,25 @@ out _highThreshold, out _gridAngle, out _gridPitch, out _eccentricity, out _lceF
 			SafetyChecks();
 			// The first three handles must be non-zero; the fourth is only required for Cmyk and
 			// Argb joins.
-			if (hPlane1 == (IntPtr)0)
+			if (hPlane1 == IntPtr.Zero)
 			{
 				errmsg = String.Format(CultureInfo.CurrentUICulture, "Invalid parameter hPlane1: {0}", hPlane1);
 				ArgumentException e = new ArgumentException(errmsg);
 				ErrorHandler.HandleError(this, Result.ErrorInvalidOption, errmsg, e);
 			}
-			if (hPlane2 == (IntPtr)0)
+			if (hPlane2 == IntPtr.Zero)
 			{
 				errmsg = String.Format(CultureInfo.CurrentUICulture, "Invalid parameter hPlane2: {0}", hPlane2);
 				ArgumentException e = new ArgumentException(errmsg);
 				ErrorHandler.HandleError(this, Result.ErrorInvalidOption, errmsg, e);
 			}
-			if (hPlane3 == (IntPtr)0)
+			if (hPlane3 == IntPtr.Zero)
 			{
 				errmsg = String.Format(CultureInfo.CurrentUICulture, "Invalid parameter hPlane3: {0}", hPlane3);
 				ArgumentException e = new ArgumentException(errmsg);
 				ErrorHandler.HandleError(this, Result.ErrorInvalidOption, errmsg, e);
 			}
-			if (hPlane4 == (IntPtr)0)
+			if (hPlane4 == IntPtr.Zero)
 			{
 				if (nJoinType == JoinType.Cmyk || nJoinType == JoinType.Argb)
 				{
@@ -2956,7 +2949,7 @@ out _highThreshold, out _gridAngle, out _gridPitch, out _eccentricity, out _lceF
 			IntPtr pbuf3 = IntPtr.Zero;
 			// The fourth pointer starts as zero and stays zero unless the join type needs a fourth
 			// plane.
-			IntPtr pbuf4 = pbuf3;
+			IntPtr pbuf4 = IntPtr.Zero;
 
 			// Verify PixelFormats
 			SafetyChecks();
@@ -3071,7 +3064,6 @@ out _highThreshold, out _gridAngle, out _gridPitch, out _eccentricity, out _lceF
 
 				double r;
 				Result error = Result.Ok;
-				;
 				// Needs an image: the value is read from the library for the current image, not
 				// cached.
 				SafetyChecks();
@@ -4021,12 +4013,6 @@ out _highThreshold, out _gridAngle, out _gridPitch, out _eccentricity, out _lceF
                 ErrorHandler.HandleError(this, _error);
             // FromHbitmap copies the data, so both native handles are freed afterwards.
             ReturnBitmap = System.Drawing.Image.FromHbitmap(hPlane, palette);
-            if (ReturnBitmap.PixelFormat != PixelFormat.Format8bppIndexed)
-            {
-                int h = ReturnBitmap.Height;
-                int w = ReturnBitmap.Width;
-                PixelFormat fmt = ReturnBitmap.PixelFormat;
-            }
             WorkerImports.IX_DisposeGDIResource(hPlane);
             WorkerImports.IX_DisposeGDIResource(palette);
             System.GC.KeepAlive(this);
@@ -4049,12 +4035,6 @@ out _highThreshold, out _gridAngle, out _gridPitch, out _eccentricity, out _lceF
             // Both native handles are freed after the copy; the returned Bitmap is managed and
             // belongs to the caller.
             Bitmap rtnBmp = System.Drawing.Image.FromHbitmap(hPlane, palette);
-            if (rtnBmp.PixelFormat != PixelFormat.Format8bppIndexed)
-            {
-                int h = rtnBmp.Height;
-                int w = rtnBmp.Width;
-                PixelFormat fmt = rtnBmp.PixelFormat;
-            }
             WorkerImports.IX_DisposeGDIResource(hPlane);
             WorkerImports.IX_DisposeGDIResource(palette);
             System.GC.KeepAlive(this);
